@@ -1,0 +1,13 @@
+#pragma warning disable 1591
+
+namespace FaceArtAndroid {
+	
+	
+	public class Resource : global::_Microsoft.Android.Resource.Designer.ResourceConstant
+	{
+		public Resource ()
+		{
+		}
+	}
+}
+#pragma warning restore 1591

@@ -1,0 +1,41 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
+
+namespace XnaUI
+{
+    public class CaptionsMacro : IMacro
+    {
+        #region IMacro Members
+
+        public int[] LstHold
+        {
+            get
+            {
+                return new int[] { 0, 1, 2, 3, -1 };
+            }
+        }
+
+        public TouchCollection[] LstDemo
+        {
+            get
+            {
+                TouchCollection[] touchCollections = new TouchCollection[]
+                    {
+                        // 0 touches
+                        new TouchCollection(new TouchLocation[0]),
+                        // 1 touch
+                        new TouchCollection(new TouchLocation[] { new TouchLocation(10000, TouchLocationState.Moved, new Vector2(0, 0), TouchLocationState.Pressed, new Vector2(0, 0)) }),
+
+                        new TouchCollection(new TouchLocation[]{
+                            new TouchLocation(0, TouchLocationState.Released, new Vector2(114.5f,135.5f))  ,
+                            new TouchLocation(10000, TouchLocationState.Released, new Vector2(0, 0), TouchLocationState.Pressed, new Vector2(0, 0))
+                        })
+                    };
+                return touchCollections;
+            }
+        }
+
+        #endregion
+    }
+}
