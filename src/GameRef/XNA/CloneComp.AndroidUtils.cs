@@ -33,7 +33,7 @@ public partial class CloneComp : DrawableGameComponent
 		}
 
 		// Rt2D Blend, which is drawn as blend mode "Add" in the shader
-		if (updateSeamlessBlendMode == UpdateSeamlessBlendModes.All || updateSeamlessBlendMode == UpdateSeamlessBlendModes.Clip)
+		if (updateSeamlessBlendMode == UpdateSeamlessBlendModes.All || updateSeamlessBlendMode == UpdateSeamlessBlendModes.Blend)
 		{
 			// Create first the right blend clip for the shader:
 			GraphicsDevice.SetRenderTarget(Rt2dBlendClip);
@@ -59,7 +59,7 @@ public partial class CloneComp : DrawableGameComponent
 		}
 
 		if (updateSeamlessBlendMode == UpdateSeamlessBlendModes.All || updateSeamlessBlendMode == UpdateSeamlessBlendModes.Blur ||
-			updateSeamlessBlendMode == UpdateSeamlessBlendModes.Clip)
+			updateSeamlessBlendMode == UpdateSeamlessBlendModes.Blend)
 		{
 			// Create the  blend blur clips for the shader:
 			CreateBlendClip(ref Rt2dBlendBlurMini, sclBlur, BlurTextureOrigin, org);

@@ -11,7 +11,7 @@ namespace XnaUI
 {
     public partial class FunctionsMenuComp : DrawableGameComponent
     {
-        public void StartComponent(string compName, bool isPro)
+        public void StartComponent(string compName, bool isPro, Texture2D helpImage = null, string macroName = "")
         {
             compName = compName.Replace("?", "");
             compName = compName.Replace(" ","");
@@ -28,122 +28,122 @@ namespace XnaUI
             switch (compName)
             {
                 case "TextonPath":
-                    StartTextOnPathComp();
+                    StartTextOnPathComp(helpImage, macroName);
                     break;
                 case "Text":
-                    StartTextComp();
+                    StartTextComp(helpImage, macroName);
                     break;
                 case "Captions":
-                    StartCaptionComp();
+                    StartCaptionComp(helpImage, macroName);
                     break;
                 case "Stretch":
-                    StartStretchComp();
+                    StartStretchComp(helpImage, macroName);
                     break;
                 case "Fluid":
-                    StartFluidComp();
+                    StartFluidComp(helpImage, macroName);
                     break;
                 case "Tattoo":
-                    StartTattooComp();
+                    StartTattooComp(helpImage, macroName);
                     break;
                 case "Body":
-                    StartBodyComp();
+                    StartBodyComp(helpImage, macroName);
                     break;
                 case "BodyCurves":
-                    StartBodyCurvesComp();
+                    StartBodyCurvesComp(helpImage, macroName);
                     break;
                 case "Perspective":
-                    StartPerspectiveComp();
+                    StartPerspectiveComp(helpImage, macroName);
                     break;
                 case "Rotate":
-                    StartRotateComp();
+                    StartRotateComp(helpImage, macroName);
                     break;
                 case "PolarCoord":
-                    StartPolarCoordComp();
+                    StartPolarCoordComp(helpImage, macroName);
                     break;
                 case "Kaleidoscope":
-                    StartKaleidoscopeComp();
+                    StartKaleidoscopeComp(helpImage, macroName);
                     break;
                 case "Straighten":
-                    StartStraightenComp();
+                    StartStraightenComp(helpImage, macroName);
                     break;
                 case "Crop":
-                    StartCropComp();
+                    StartCropComp(helpImage, macroName);
                     break;
                 case "SquareFit":
-                    StartSquareFitComp();
+                    StartSquareFitComp(helpImage, macroName);
                     break;
                 case "Mozaic":
-                    StartMozaicComp();
+                    StartMozaicComp(helpImage, macroName);
                     break;
                 case "Smooth":
-                    StartSmoothComponent();
+                    StartSmoothComponent(helpImage, macroName);
                     break;
                 case "Whiten":
-                    StartWhitenComponent();
+                    StartWhitenComponent(helpImage, macroName);
                     break;
                 case "Detail":
-                    StartDetailComponent();
+                    StartDetailComponent(helpImage, macroName);
                     break;
                 case "MakeUp":
-                    StartMakeUpComp();
+                    StartMakeUpComp(helpImage, macroName);
                     break;
                 case "Clone":
-                    StartCloneComp();
+                    StartCloneComp(helpImage, macroName);
                     break;
                 case "DodgeBurn":
-                    StartDodgeBurnComp();
+                    StartDodgeBurnComp(helpImage, macroName);
                     break;
                 case "Defocus":
-                    StartDefocusComp();
+                    StartDefocusComp(helpImage, macroName);
                     break;
                 case "ReShape":
-                    StartReShapeComp();
+                    StartReShapeComp(helpImage, macroName);
                     break;
                 case "Vibrance":
-                    StartVibranceComponent();
+                    StartVibranceComponent(helpImage, macroName);
                     break;
                 case "ColorSplash":
-                    StartColorSplashComponent();
+                    StartColorSplashComponent(helpImage, macroName);
                     break;
                 case "Hue":
-                    StartHueComp();
+                    StartHueComp(helpImage, macroName);
                     break;
                 case "Levels":
-                    StartLevelsComp();
+                    StartLevelsComp(helpImage, macroName);
                     break;
                 case "Filters":
-                    StartLookUpsComp();
+                    StartLookUpsComp(helpImage, macroName);
                     break;
                 case "RedEye":
-                    StartRedEyeComp();
+                    StartRedEyeComp(helpImage, macroName);
                     break;
                 case "Lighting":
-                    StarLightingComp();
+                    StarLightingComp(helpImage, macroName);
                     break;
                 case "ChannelMixer":
-                    StarChannelMixerComp();
+                    StarChannelMixerComp(helpImage, macroName);
                     break;
                 case "BrightnessContrast":
-                    StartBrightnessContrastComp();
+                    StartBrightnessContrastComp(helpImage, macroName);
                     break;
                 case "Sharpen":
-                    StartSharpenComp();
+                    StartSharpenComp(helpImage, macroName);
                     break;
                 case "HighLightShadows":
-                    StartHighLightShadowsComp();
+                    StartHighLightShadowsComp(helpImage, macroName);
                     break;
                 case "Hdr":
-                    StartHDRComp();
+                    StartHDRComp(helpImage, macroName);
                     break;
                 case "Signature":
-                    StartSignatureComp();
+                    StartSignatureComp(helpImage, macroName);
                     break;
                 case "Paint":
                     Dictionary<string, string[]> dict = new Dictionary<string, string[]>()
                     {
                         { "Paint", new string[] { "Paint/1", "Paint/2", "Paint/3", "Paint/4", "Paint/5", "Paint/6", "Paint/7", "Paint/8", "Eraser"} },
                     };
-                    StartPaintBrushComp(dict, true, false, true, false, false, true, false);
+                    StartPaintBrushComp(dict, true, false, true, false, false, true, false, helpImage, macroName);
                     break;
                 case "FunnyBrushes":
                     Dictionary<string, string[]> dict2 = new Dictionary<string, string[]>()
@@ -160,7 +160,7 @@ namespace XnaUI
                                                     "Doddle/People/7","Eraser"}}
                     };
 
-                    StartPaintBrushComp(dict2,true,false,true,true,true,true,true);
+                    StartPaintBrushComp(dict2,true,false,true,true,true,true,true, helpImage, macroName);
                     break;
 
                 case "Weather":
@@ -168,75 +168,75 @@ namespace XnaUI
                     {
                         { "Weather", new string[] { "Weather/Clouds", "Weather/Lighting", "Weather/Rain", "Weather/Rainbow", "Weather/Snow","Weather/Water" ,"Eraser"} }
                     };
-                    StartPaintBrushComp(dict3,addEraserButton:true, zOrder : false ,angle: false,spaceing: true,scale: true, transparent: true,erase: true);
+                    StartPaintBrushComp(dict3,true, false, false, true, true, true, true, helpImage, macroName);
                     break;
                 case "GlowLine":
                     Dictionary<string, string[]> dict4 = new Dictionary<string, string[]>()
                     {
                         { "Glow", new string[] { "Glow/Sparker", "Glow/Glow1", "Glow/Glow2", "Glow/Fire", "Glow/GlowLamb" ,"Eraser"} }
                     };
-                    StartPaintBrushComp(dict4,addEraserButton:false, zOrder:false,angle: true,spaceing: true,scale: true, transparent: true,erase: true);
+                    StartPaintBrushComp(dict4,false, false, true, true, true, true, true, helpImage, macroName);
                     break;
                 case "SeaGull":
                     Dictionary<string, string[]> dict5 = new Dictionary<string, string[]>()
                     {
                         { "Fly", new string[] { "Fly/SeaGullBlack", "Fly/SeaGull", "Fly/Butterfly" ,"Eraser"} }
                     };
-                    StartPaintBrushComp(dict5,addEraserButton:false, zOrder:false,angle: false,spaceing: true,scale: true, transparent: true,erase: true);
+                    StartPaintBrushComp(dict5,false, false, false, true, true, true, true, helpImage, macroName);
                     break;
                 case "Petals":
-                    StartParticleComp(800, 200, 550, 1500,new string[] { "Autumn", "Daisy", "RedRose", "PinkRose", "YellowRose" });
+                    StartParticleComp(800, 200, 550, 1500,new string[] { "Autumn", "Daisy", "RedRose", "PinkRose", "YellowRose" }, helpImage, macroName);
                     break;
                 case "Bokeh":
-                    StartParticleComp(400, 240, 320, 1500,new string[] { "Bokeh1", "Bokeh2", "Bokeh3" });
+                    StartParticleComp(400, 240, 320, 1500,new string[] { "Bokeh1", "Bokeh2", "Bokeh3" }, helpImage, macroName);
                     break;
                 case "Confeti":
-                    StartParticleComp(600, 400, 500, 1500,new string[] { "Confeti" });
+                    StartParticleComp(600, 400, 500, 1500,new string[] { "Confeti" }, helpImage, macroName);
                     break;
                 case "Dandelion":
-                    StartParticleComp(800, 400, 600, 1500,new string[] { "Dandelion", "Feather" });
+                    StartParticleComp(800, 400, 600, 1500,new string[] { "Dandelion", "Feather" }, helpImage, macroName);
                     break;
                 case "Flares":
-                    StartParticleComp(800, 400, 700, 1500,new string[] { "Flare1", "Flare2", "Flare3" });
+                    StartParticleComp(800, 400, 700, 1500,new string[] { "Flare1", "Flare2", "Flare3" }, helpImage, macroName);
                     break;
                 case "Money":
-                    StartParticleComp(800, 300, 550, 1500,new string[] { "Money" });
+                    StartParticleComp(800, 300, 550, 1500,new string[] { "Money" }, helpImage, macroName);
                     break;
                 case "Shapes":
-                    StartParticleComp(800, 400, 550, 1500,new string[] { "Stars", "Heart", "Hearts_2", "ButterFly", "Flower", "Man", "Math_Fx" });
+                    StartParticleComp(800, 400, 550, 1500,new string[] { "Stars", "Heart", "Hearts_2", "ButterFly", "Flower", "Man", "Math_Fx" }, helpImage, macroName);
                     break;
                 case "Bubble":
-                    StartParticleComp(1200, 400, 700, 1500,new string[] { "Bubble" });
+                    StartParticleComp(1200, 400, 700, 1500,new string[] { "Bubble" }, helpImage, macroName);
                     break;
                 case "Blender":
-                    StartBlenderComp();
+                    StartBlenderComp(helpImage, macroName);
                     break;
                 case "LightLeaks":
-                    StartLightLeaksComp();
+                    StartLightLeaksComp(helpImage, macroName);
                     break;
                 case "Grunge":
-                    StartGrungeComp();
+                    StartGrungeComp(helpImage, macroName);
                     break;
                 case "Gradient":
-                    StartGradientComp();
+                    StartGradientComp(helpImage, macroName);
                     break;
                 case "LensFlare":
-                    StartLensFlareComp();
+                    StartLensFlareComp(helpImage, macroName);
                     break;
                 case "Vignette":
-                    StarVignetteComp();
+                    StarVignetteComp(helpImage, macroName);
                     break;
                 case "Mask":
-                    StartMaskComp();
+                    StartMaskComp(helpImage, macroName);
                     break;
                 case "Frames":
-                    StarFramesComp();
+                    StarFramesComp(helpImage, macroName);
                     break;
                 case "Doddle":
-                    StartDoddleComp();
+                    StartDoddleComp(helpImage, macroName);
                     break;
                 case "Borders":
-                    StarBordersComp();
+                    StarBordersComp(helpImage, macroName);
                     break;
             }
         }

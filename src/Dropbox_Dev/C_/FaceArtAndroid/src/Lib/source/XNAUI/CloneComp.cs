@@ -93,13 +93,6 @@ namespace XnaUI
         private TouchLocation TouchLoc;
         private TouchLocation PrevLoc;
 
-        public enum CloneModes
-        {
-            Clone,
-            Blur,
-            Mask,
-        }
-
         private float OpacityValue = 1f;
         private float BrushSizeValue = 0.35f;
         private float BrushSizeStartValue = 0.2f;
