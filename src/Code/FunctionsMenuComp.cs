@@ -157,66 +157,7 @@ namespace XnaUI
                SwitchFuncButtons.Position.Y - PlatformSpec.ItemsMargin - SliderMenu_Size.Height - (ExtraByStartHereMessage.Height + TopMargin * 2),
                SliderMenu_Size.Width, SliderMenu_Size.Height);
 
-            TexturesPath = new List<string>();
-            for (int i = 0; i < LstFuncs[SelectedGroup].Value.Length; i++)
-            {
-                string item = LstFuncs[SelectedGroup].Value[i];
-                TexturesPath.Add(item.Replace(" ", ""));
-            }
-            List<string> ItemsStr = new List<string>();
-            for (int i = 0; i < LstFuncs[SelectedGroup].Value.Length; i++)
-            {
-                ItemsStr.Add(Strings.GetString(LstFuncs[SelectedGroup].Value[i]));
-            }
-
-            var isProitems = LstPro[SelectedGroup].Value;
-            if (PlatformSpec.IsPro)
-            {
-                for (int i = 0; i < isProitems.Length; i++)
-                {
-                    isProitems[i] = false;
-                }
-            }
-
-            SliderMenu = new UIListView_TextureList_ModMenu(Game, SliderMenu_Rect,
-                GetTextureMap(),
-                ItemsStr, TexturesPath, SelectedFunc[SelectedGroup])
-            {
-                IsShowProIcon = isProitems,
-                IsClickAnimation = IsSliderMenuNeverClicked,
-                FullText = "123456789012",
-                IconCenter = 2.5f,
-                TextCenter = 1.2f,
-                AnimationBlurEffect = PlatformSpec.AnimationBlurEffect,
-                AddX = true,
-                IsUnselectItemIsPointOutSide = false,
-                IconScale = 0.6f,
-                AddHeight = 10 * Helper.Scale * AddFitScale,
-                AddRotate = 16,
-                BorderThickness = Helper.Scale * 1,
-                ItemBorderThickness = Helper.Scale * 1,
-
-                ItemsCornerRadius = Helper.ButtonCornerRadius,
-                MaxDuralation = 0.5f,
-
-                ItemLeftMargin = 20 * Helper.Scale * AddFitScale,
-                ItemSize = ItemsSizeMenuItem,
-                ItemBorderMode = ItemBorderModes.Item,
-                SliderSelectMode = SliderSelectModes.Near,
-                SliderTransformMode = SliderTransformModes.Center,
-
-                ItemBgColor = PlatformSpec.UIItemsBgColor,
-                ItemBorderColor = PlatformSpec.UIThumbColor,
-                ItemSelectedBgColor = Color.FromNonPremultiplied(255, 255, 255, 250),
-                ControlBgColor = Color.Transparent,
-                TextColor = PlatformSpec.UITextColor,
-                BorderColor = Color.Transparent,
-
-                DrawOrder = 3
-            };
-            SliderMenu.Initialize();
-            SliderMenu.Clicked += ComponentClicked_Clicked;
-            Game.Components.Add(SliderMenu);
+            CreateSliderMenu(SliderMenu_Rect, ItemsSizeMenuItem);
 
             #region  BtnQuickMenu
             Sizef BtnQuickMenu_Size = new Sizef(90, 20, AddFitScale);
@@ -431,6 +372,72 @@ namespace XnaUI
 
             StartOpenAnimation();
             base.LoadContent();
+        }
+
+        private void CreateSliderMenu(Rectanglef SliderMenu_Rect, Sizef ItemsSizeMenuItem)
+        {
+            SliderMenuRect = SliderMenu_Rect;
+            SliderMenuItemSize = ItemsSizeMenuItem;
+            TexturesPath = new List<string>();
+            for (int i = 0; i < LstFuncs[SelectedGroup].Value.Length; i++)
+            {
+                string item = LstFuncs[SelectedGroup].Value[i];
+                TexturesPath.Add(item.Replace(" ", ""));
+            }
+            List<string> ItemsStr = new List<string>();
+            for (int i = 0; i < LstFuncs[SelectedGroup].Value.Length; i++)
+            {
+                ItemsStr.Add(Strings.GetString(LstFuncs[SelectedGroup].Value[i]));
+            }
+
+            var isProitems = LstPro[SelectedGroup].Value;
+            if (PlatformSpec.IsPro)
+            {
+                for (int i = 0; i < isProitems.Length; i++)
+                {
+                    isProitems[i] = false;
+                }
+            }
+
+            SliderMenu = new UIListView_TextureList_ModMenu(Game, SliderMenu_Rect,
+                GetTextureMap(),
+                ItemsStr, TexturesPath, SelectedFunc[SelectedGroup])
+            {
+                IsShowProIcon = isProitems,
+                IsClickAnimation = IsSliderMenuNeverClicked,
+                FullText = "123456789012",
+                IconCenter = 2.5f,
+                TextCenter = 1.2f,
+                AnimationBlurEffect = PlatformSpec.AnimationBlurEffect,
+                AddX = true,
+                IsUnselectItemIsPointOutSide = false,
+                IconScale = 0.6f,
+                AddHeight = 10 * Helper.Scale * AddFitScale,
+                AddRotate = 16,
+                BorderThickness = Helper.Scale * 1,
+                ItemBorderThickness = Helper.Scale * 1,
+
+                ItemsCornerRadius = Helper.ButtonCornerRadius,
+                MaxDuralation = 0.5f,
+
+                ItemLeftMargin = 20 * Helper.Scale * AddFitScale,
+                ItemSize = ItemsSizeMenuItem,
+                ItemBorderMode = ItemBorderModes.Item,
+                SliderSelectMode = SliderSelectModes.Near,
+                SliderTransformMode = SliderTransformModes.Center,
+
+                ItemBgColor = PlatformSpec.UIItemsBgColor,
+                ItemBorderColor = PlatformSpec.UIThumbColor,
+                ItemSelectedBgColor = Color.FromNonPremultiplied(255, 255, 255, 250),
+                ControlBgColor = Color.Transparent,
+                TextColor = PlatformSpec.UITextColor,
+                BorderColor = Color.Transparent,
+
+                DrawOrder = 3
+            };
+            SliderMenu.Initialize();
+            SliderMenu.Clicked += ComponentClicked_Clicked;
+            Game.Components.Add(SliderMenu);
         }
 
         private bool CheckBtnPlayStatus(string compName)
