@@ -1,0 +1,9 @@
+namespace SharedClasses
+{
+    public enum AlignmentModes
+    {
+        Top,
+        Center,
+        Bottom
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SharedClasses
+{
+    public class ImageEventArgs : EventArgs
+    {
+        public bool IsImageModified { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SharedClasses
+{
+    public enum ItemBorderModes
+    {
+        Item,
+        Full,
+        Horizantal
+    }
+}

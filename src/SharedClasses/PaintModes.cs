@@ -1,0 +1,16 @@
+namespace SharedClasses
+{
+    public enum PaintModes
+    {
+        Null,
+        None,
+        Paint,
+        PaintMore,
+        Eraser,
+        Move,
+        MoveLayer,
+        WarpLayer,
+        Zoom,
+        Settings
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SharedClasses
+{
+    public class PathEventArgs : EventArgs
+    {
+        public string Path { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SharedClasses
+{
+    public enum SliderSelectModes
+    {
+        Manual,
+        None,
+        Near,
+        OnlyAnimationNear
+    }
+}

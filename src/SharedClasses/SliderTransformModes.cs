@@ -1,0 +1,8 @@
+namespace SharedClasses
+{
+    public enum SliderTransformModes
+    {
+        Center,
+        Zero
+    }
+}

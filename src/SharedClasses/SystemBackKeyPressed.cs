@@ -1,0 +1,9 @@
+using System;
+
+namespace SharedClasses
+{
+    public class SystemBackKeyPressed : EventArgs
+    {
+        public bool IsForceExit { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SharedClasses
+{
+    public enum TouchTypes
+    {
+        Touch
+    }
+}

@@ -1,0 +1,11 @@
+namespace XnaUI
+{
+    public enum AlphaModes
+    {
+        Static,
+        Random,
+        Animated,
+        Increase,
+        Decrease
+    }
+}

@@ -1,0 +1,8 @@
+namespace XnaUI
+{
+    public enum BorderModes
+    {
+        Single,
+        All
+    }
+}

@@ -1,0 +1,10 @@
+namespace XnaUI
+{
+    public enum BrushModes
+    {
+        Null,
+        Brush,
+        Add,
+        Remove
+    }
+}

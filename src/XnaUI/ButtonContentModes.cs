@@ -1,0 +1,42 @@
+namespace XnaUI
+{
+    public enum ButtonContentModes
+    {
+        Normal,
+        Horizontal,
+        HorizontalCenter,
+        Vertical,
+        Center,
+        Bottom,
+        Text,
+        TextCenter,
+        OnlyText,
+        Icon,
+        IconOnly,
+        OnlyIcon,
+        IconCenter,
+        Icon_Center,
+        CenterIcon,
+        OnlyIconCenter,
+        IconText,
+        IconAndText,
+        IconTextVertical,
+        IconAndPlatformText,
+        IconFT,
+        IconImageInTheMiddle,
+        IconRatioView,
+        ScaledIcon,
+        OnlyIconImage,
+        OnlyIconPaint18x18,
+        Image,
+        ImageOnly,
+        TextureCenter,
+        TitleIcon,
+        TextTopAndIconBottom,
+        VerticalFitImageToRect,
+        BgColor,
+        CenterCornerRadius,
+        R2dMin,
+        T14
+    }
+}

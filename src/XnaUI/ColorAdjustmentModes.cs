@@ -1,0 +1,10 @@
+namespace XnaUI
+{
+    public enum ColorAdjustmentModes
+    {
+        Color,
+        Rgb,
+        Hue,
+        GrayScale
+    }
+}

@@ -1,0 +1,12 @@
+namespace XnaUI
+{
+    public enum ColorModes
+    {
+        Static,
+        Random,
+        AnimatedHue,
+        AnimatedRGB,
+        IncreaseHue,
+        DecreaseHue
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace XnaUI
+{
+    public class ColorSelectedEventArgs : EventArgs
+    {
+        public byte[] Rgb { get; set; }
+        public float[] HsbColor { get; set; }
+    }
+}

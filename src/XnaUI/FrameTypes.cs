@@ -1,0 +1,8 @@
+namespace XnaUI
+{
+    public enum FrameTypes
+    {
+        Circle,
+        Rectangle
+    }
+}

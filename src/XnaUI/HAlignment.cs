@@ -1,0 +1,9 @@
+namespace XnaUI
+{
+    public enum HAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace XnaUI
+{
+    public interface IInAppDialog
+    {
+        event EventHandler Closed;
+    }
+}

@@ -1,0 +1,12 @@
+namespace XnaUI
+{
+    public enum RotationModes
+    {
+        Static,
+        Random,
+        Animated,
+        Increase,
+        Decrease,
+        PointToPoint
+    }
+}

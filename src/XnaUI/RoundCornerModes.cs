@@ -1,0 +1,9 @@
+namespace XnaUI
+{
+    public enum RoundCornerModes
+    {
+        One,
+        Both,
+        None
+    }
+}

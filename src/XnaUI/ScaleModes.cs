@@ -1,0 +1,12 @@
+namespace XnaUI
+{
+    public enum ScaleModes
+    {
+        Static,
+        Random,
+        Animated,
+        Increase,
+        Decrease,
+        PointToPoint
+    }
+}

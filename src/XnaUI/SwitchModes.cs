@@ -1,0 +1,33 @@
+namespace XnaUI
+{
+    public enum SwitchModes
+    {
+        None,
+        Button,
+        Switch,
+        Push,
+        Press,
+        Release,
+        Tapped,
+        Touch,
+        TouchPoint,
+        Momentary,
+        Single,
+        OnlySingleClick,
+        HoldLeft,
+        HoldOnClick,
+        NotSwitch,
+        Active,
+        Auto,
+        Ripple,
+        View,
+        Text,
+        Icon,
+        IconOnly,
+        OnlyIcons,
+        OnlyText,
+        TextAndIcon,
+        IconAndText,
+        IconLongTouchButton
+    }
+}

@@ -1,0 +1,9 @@
+namespace XnaUI
+{
+    public enum TextAlignments
+    {
+        Left,
+        Center,
+        Right
+    }
+}

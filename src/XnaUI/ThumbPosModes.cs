@@ -1,0 +1,7 @@
+namespace XnaUI
+{
+    public enum ThumbPosModes
+    {
+        R2dHeight
+    }
+}

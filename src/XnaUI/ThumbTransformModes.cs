@@ -1,0 +1,9 @@
+namespace XnaUI
+{
+    public enum ThumbTransformModes
+    {
+        Left,
+        Center,
+        Right
+    }
+}
