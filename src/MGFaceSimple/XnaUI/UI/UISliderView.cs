@@ -280,7 +280,7 @@ namespace XnaUI
 			}
 			else
 			{
-				TAnimation.Init(Transform.X, NextPos, MinTransformX, MaxTransformX, Linear.EaseNone, MaxDuralation);
+				TAnimation.Init(Transform.X, NextPos, Linear.EaseNone, MaxDuralation);
 			}
 		}
 
@@ -432,7 +432,7 @@ namespace XnaUI
 				return;
 			}
 
-			TAnimation.Init(Transform.X, NN, MinTransformX, MaxTransformX, Linear.EaseNone, MaxDuralation);
+			TAnimation.Init(Transform.X, NN, Linear.EaseNone, MaxDuralation);
 		}
 
 		void CalcValue()
