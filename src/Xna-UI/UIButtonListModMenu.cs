@@ -477,18 +477,18 @@ namespace XnaUI
         void DrawItemsBg()
         {
             GraphicsDevice.Clear(Color.Transparent);
-            XnaHelper.DrawItemsBg(ref RT2dItemsBg, ItemsRectf.Width, ItemsRectf.Height, CornerRadius, BorderThickness, ItemsBgColor, BorderColor);
+            XnaHelper.DrawItemsBg(ref RT2dItemsBg, ItemsRectf.Width, ItemsRectf.Height, CornerRadius, BorderThickness, ItemsBgColor, BorderColor, null);
         }
         void DrawItemBg()
         {
             GraphicsDevice.Clear(Color.Transparent);
-            XnaHelper.DrawItemsBg(ref RT2dItemBg, ItemSize.Width, ItemSize.Height, ItemsCornerRadius, ItemsBorderThickness, ItemBgColor, ItemBorderColor);
+            XnaHelper.DrawItemsBg(ref RT2dItemBg, ItemSize.Width, ItemSize.Height, ItemsCornerRadius, ItemsBorderThickness, ItemBgColor, ItemBorderColor, null);
         }
 
         void DrawSelectedItemBg()
         {
             GraphicsDevice.Clear(Color.Transparent);
-            XnaHelper.DrawItemsBg(ref RT2dSelectedItemBg, ItemSize.Width, ItemSize.Height, ItemsCornerRadius, ItemsBorderThickness, SelectedItemBgColor, Color.White);
+            XnaHelper.DrawItemsBg(ref RT2dSelectedItemBg, ItemSize.Width, ItemSize.Height, ItemsCornerRadius, ItemsBorderThickness, SelectedItemBgColor, Color.White, null);
         }
         void DrawItems()
         {
