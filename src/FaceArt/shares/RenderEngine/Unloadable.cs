@@ -1,0 +1,6 @@
+namespace SharedClasses
+{
+	public abstract class Unloadable
+	{
+	}
+}
