@@ -5,16 +5,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Input;
-using XNAControls;
 using static SharedClasses.XnaHelper;
 using XNAAnimation;
 using Microsoft.Xna.Framework.Content;
 using Android.Content;
 using Microsoft.Xna.Framework.Media;
-using XnaUI.CloneStudio;
 using AColor = Android.Graphics.Color;
 using XColor = Microsoft.Xna.Framework.Color;
-using static SharedClasses.StaticFunctions;
 
 namespace XnaUI
 {

@@ -7,12 +7,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 
-using XNAFans.Mathematics.Transform;
-using XNAFans.Mathematics;
 
 using XNAAnimation;
-using XNAPaint;
-using XNAColorPicker;
 
 using SharedClasses;
 using Microsoft.Xna.Framework.Input;

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SharedClasses;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
-using XNAAnimation.Controllers;
 using XNAAnimation;
 using System.Runtime.CompilerServices;
 

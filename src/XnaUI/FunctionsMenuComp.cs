@@ -6,8 +6,6 @@ using XNAAnimation;
 using System.Runtime.CompilerServices;
 using SharedClasses;
 using XnaUI;
-using com.xnaHelper;
-using static SharedClasses.MyBitmap;
 
 namespace XnaUI
 {

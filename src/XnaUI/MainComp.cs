@@ -2,8 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using XNAAnimation;
-using static SharedClasses.PlatformVariables;
-using static SharedClasses.WhiteNoise;
 using SharedClasses;
 
 namespace XnaUI

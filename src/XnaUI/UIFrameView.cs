@@ -2,20 +2,12 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using XInput;
-using XEffects;
 using SharedClasses;
-using XnaTouchKit;
 
 using Vector2Animation = XNAAnimation.Vector2Animation;
 using FloatAnimation = XNAAnimation.FloatAnimation;
-using VectorAnimationStack = XNAAnimation.VectorAnimationStack;
 using AnimationFunction = XNAAnimation.AnimationFunction;
-using ScaleTransform = XNAAnimation.ScaleTransform;
 using Elastic = XNAAnimation.Elastic;
-using AnimationStackMode = XNAAnimation.AnimationStackMode;
-using KeyFrame = XNAAnimation.KeyFrame;
-using KeyFramesTimeLine = XNAAnimation.KeyFramesTimeLine;
 
 namespace XnaUI {
     public class UIFrameView : DrawableGameComponent {

@@ -17,7 +17,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using XNAAnimation;
-using XnaComponents;
 using SharedClasses;
 
 namespace XnaUI

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using XNAAnimation;
-using static XnaUI.XnaGlobal;
 
 namespace XnaUI
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using SharedClasses;
-using SharedClasses.Algorithms;
 
 namespace XnaUI
 {

@@ -9,9 +9,7 @@ using static Microsoft.Xna.Framework.Input.Touch.TouchLocationState;
 using GT = Microsoft.Xna.Framework.Input.Touch.GestureType;
 using SharedClasses;
 using System.Text;
-using static SharedClasses.Rand;
 using System.Linq;
-using static SharedClasses.Misc;
 using T2D = Microsoft.Xna.Framework.Graphics.Texture2D;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
 

@@ -9,9 +9,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 
 using XNAAnimation;
-using XNAAnimation.Controllers;
-using XNAAnimation.Effects;
-using XNAAnimation.TweenEngine;
 
 using SharedClasses;
 

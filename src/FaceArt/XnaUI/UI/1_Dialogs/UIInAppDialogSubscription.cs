@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using XNAAnimation;
 using XnaUI;
-using ColorConverter = SharedClasses.ColorConverter;
 
 namespace XnaUI
 {

@@ -9,8 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 
-using InputHelper;
-using XNAGameExtensions;
 using SharedClasses;
 using XNAAnimation;
 
