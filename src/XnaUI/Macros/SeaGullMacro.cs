@@ -1,0 +1,35 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+
+namespace XnaUI
+{
+    // Sea Gull: paints gulls across the sky.
+    public class SeaGullMacro : IMacro
+    {
+        public int[] LstHold
+        {
+            get { return new int[] { 0, 1, -1, -1, -1, -1, 2, -1, -1, 3, -1, -1, 4, -1, -1, 5, -1, -1, 6, -1, -1, 7, -1, -1, 8, -1, -1, 9, -1, -1, 10, -1 }; }
+        }
+
+        public TouchCollection[] LstDemo
+        {
+            get
+            {
+                return new TouchCollection[]
+                {
+                    new TouchCollection(new TouchLocation[0]),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(60f, 80f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(85f, 83.8f), TouchLocationState.Pressed, new Vector2(60f, 80f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(110f, 87.5f), TouchLocationState.Moved, new Vector2(85f, 83.8f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(135f, 91.2f), TouchLocationState.Moved, new Vector2(110f, 87.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 95f), TouchLocationState.Moved, new Vector2(135f, 91.2f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(185f, 98.8f), TouchLocationState.Moved, new Vector2(160f, 95f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(210f, 102.5f), TouchLocationState.Moved, new Vector2(185f, 98.8f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(235f, 106.2f), TouchLocationState.Moved, new Vector2(210f, 102.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(260f, 110f), TouchLocationState.Moved, new Vector2(235f, 106.2f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(260f, 110f), TouchLocationState.Moved, new Vector2(260f, 110f)) })
+                };
+            }
+        }
+    }
+}
