@@ -18,16 +18,16 @@ namespace XnaUI
                 return new TouchCollection[]
                 {
                     new TouchCollection(new TouchLocation[0]),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(200f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(192.5f, 543f), TouchLocationState.Pressed, new Vector2(200f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(185f, 543f), TouchLocationState.Moved, new Vector2(192.5f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(177.5f, 543f), TouchLocationState.Moved, new Vector2(185f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(170f, 543f), TouchLocationState.Moved, new Vector2(177.5f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(162.5f, 543f), TouchLocationState.Moved, new Vector2(170f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(155f, 543f), TouchLocationState.Moved, new Vector2(162.5f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(147.5f, 543f), TouchLocationState.Moved, new Vector2(155f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(140f, 543f), TouchLocationState.Moved, new Vector2(147.5f, 543f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(140f, 543f), TouchLocationState.Moved, new Vector2(140f, 543f)) })
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(180f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(172.5f, 543f), TouchLocationState.Pressed, new Vector2(180f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(165f, 543f), TouchLocationState.Moved, new Vector2(172.5f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(157.5f, 543f), TouchLocationState.Moved, new Vector2(165f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(150f, 543f), TouchLocationState.Moved, new Vector2(157.5f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(142.5f, 543f), TouchLocationState.Moved, new Vector2(150f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(135f, 543f), TouchLocationState.Moved, new Vector2(142.5f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(127.5f, 543f), TouchLocationState.Moved, new Vector2(135f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(120f, 543f), TouchLocationState.Moved, new Vector2(127.5f, 543f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(120f, 543f), TouchLocationState.Moved, new Vector2(120f, 543f)) })
                 };
             }
         }
