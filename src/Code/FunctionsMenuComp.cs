@@ -148,13 +148,13 @@ namespace XnaUI
             if (PlatformSpec.IsDesktop || PlatformSpec.IsBigScreen) extraLen = (SliderMenuItemWidth + SliderMenuItemWidth * 0.778f) / 2;
             Sizef ItemsSizeMenuItem = new Sizef(SliderMenuItemWidth, SliderMenuItemWidth * 1.25f, PlatformSpec.Scale);
 
-            Sizef ExtraByStartHereMessage = new Sizef(160, 23) * AddFitScale;
+            Sizef ExtraByStartHereMessage = new Sizef(160, 23, AddFitScale);
 
             Sizef SliderMenu_Size = new Sizef(ItemsRectf.Width,
                 extraLen * AddFitScale);
             Rectanglef SliderMenu_Rect = new Rectanglef(
                ItemsRectf.X,
-               SwitchFuncButtons.Position.Y - PlatformSpec.ItemsMargin - SliderMenu_Size.Height - (ExtraByStartHereMessage.Height + TopMargin * 2),
+               rectSwitch2.Y - PlatformSpec.ItemsMargin - SliderMenu_Size.Height - (ExtraByStartHereMessage.Height + TopMargin * 2),
                SliderMenu_Size.Width, SliderMenu_Size.Height);
 
             CreateSliderMenu(SliderMenu_Rect, ItemsSizeMenuItem);

@@ -199,8 +199,7 @@ namespace XnaUI
             if (TextureMap != null)
                TextureMap.GetTexture(out text, LstTexturesPath[i]);
             else
-               XnaHelper.LoadTexture(out text, LstTexturesPath[i],
-                  premullAlpha: true, white: false, keepGray: false, resize: true, halfSize: false);
+               XnaHelper.LoadTexture(out text, LstTexturesPath[i]);
             LstTextures.Add(text);
          }
          if (TextureMap != null)
@@ -324,8 +323,7 @@ namespace XnaUI
             if (textureMap != null)
                textureMap.GetTexture(out text, LstTexturesPath[i]);
             else
-               XnaHelper.LoadTexture(out text, LstTexturesPath[i],
-                  premullAlpha: true, white: false, keepGray: false, resize: true, halfSize: false);
+               XnaHelper.LoadTexture(out text, LstTexturesPath[i]);
             LstTextures.Add(text);
          }
          if (textureMap != null)

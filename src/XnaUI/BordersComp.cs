@@ -264,7 +264,7 @@ namespace XnaUI
             Game.Components.Add(OkButton);
             OkButton.Clicked += OkButton_Clicked;
 
-            var componentsWidth1 = (PlatformSpec.IsAddDemoScale ? ItemsRectf.Width : r2.X - (r1.X + r1.Width)) - itemsMargin * 2,
+            float componentsWidth1 = (PlatformSpec.IsAddDemoScale ? ItemsRectf.Width : r2.X - (r1.X + r1.Width)) - itemsMargin * 2,
                 listViewHeight = panelHeight,
                 itemHeight = panelHeight;
 

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using XNAAnimation;
 using SharedClasses;
+using XnaColor = Microsoft.Xna.Framework.Color;
 
 namespace XnaUI
 {

@@ -464,9 +464,9 @@ namespace XnaUI
             Microsoft.Xna.Framework.Vector4 toMinTransform        = new Microsoft.Xna.Framework.Vector4(MaxTransformX, MaxTransformX, MaxTransformX, 0.6f);
             Microsoft.Xna.Framework.Vector4 posTransform          = new Microsoft.Xna.Framework.Vector4(TransformMin.X, TransformCenter.X, TransformMax.X, 0.3f);
 
-            Microsoft.Xna.Framework.Vector4 minTransform          = new Microsoft.Xna.Framework.Vector4(minTransform, centerTransform, maxTransform, 0.6f);
+            Microsoft.Xna.Framework.Vector4 toTransform           = new Microsoft.Xna.Framework.Vector4(minTransform, centerTransform, maxTransform, 0.6f);
 
-            V4TAnimation.Init(posTransform, minTransform, fromMinTransform, toMinTransform, XNAAnimation.Quadratic.EaseOut, MaxDuralation, false, false, 0);
+            V4TAnimation.Init(posTransform, toTransform, fromMinTransform, toMinTransform, XNAAnimation.Quadratic.EaseOut, MaxDuralation, false, false, 0);
         }
 
         public void SetValueAnimated(float minValue, float centerValue, float maxValue, Microsoft.Xna.Framework.Graphics.Texture2D text2dGraph, Microsoft.Xna.Framework.Graphics.Texture2D text2dTranslation)

@@ -65,7 +65,7 @@ namespace XnaUI
         }
         bool _IsDontTouch;
 
-        public Margin Padding = new Margin(30f);
+        public Margin Padding = new Margin(30f, 30f, 30f, 30f);
 
         public Matrix MatrixComponentAnimation = Matrix.Identity;
         public bool IsComponentAnimation = false;

@@ -83,7 +83,7 @@ namespace XnaUI
         bool _IsDontTouch;
         bool IsRenderThumb = false;
         #endregion
-        public UISwitchButtonView(Game game, Rectanglef rect, List<string> lstTextItems, List<string> lstText2dIconPath, int selectedIndex) : base(game)
+        public UISwitchButtonView(Game game, Rectanglef rect, List<string> lstTextItems, List<string> lstText2dIconPath, int selectedIndex = 0) : base(game)
         {
             Rectf = rect.Scale(PlatformSpec.Scale);
             LstTextItems = lstTextItems;

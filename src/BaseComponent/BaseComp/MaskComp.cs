@@ -310,7 +310,7 @@ namespace XnaUI
             var localWins = WindowSize;
 
             ScreenCenter = new Vector2(ImageBgRectf.Width / 2 + ImageBgRectf.X, ImageBgRectf.Height / 2 + ImageBgRectf.Y);
-            int w = PlatformSpec.RealResolution.Width;
+            int w = (int)PlatformSpec.RealResolution.Width;
             LastMin = new Vector2((localWins.Width - Text2DSource.Width * SpriteScale) / 2,
                 (localWins.Height - Text2DSource.Height * SpriteScale) / 2);
 

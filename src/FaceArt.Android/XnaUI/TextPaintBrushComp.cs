@@ -753,7 +753,7 @@ public class TextPaintBrushComp : DrawableGameComponent
         BrushSizeValue = SliderBrushSize.Value;
         if (SelectedBrush.IsClassicBrush)
         {
-            EraserBrush.UpdateBrush(alpha: 1, scale: BrushSizeValue);
+            EraserBrush.UpdateBrush(1, BrushSizeValue);
         }
         else
         {

@@ -216,7 +216,7 @@ namespace XnaUI
             WindowSize = new Sizef(PlatformSpec.RealResolution.Width, PlatformSpec.RealResolution.Height);
             ScreenCenter = new Vector2(ImageBgRectf.Width / 2f + ImageBgRectf.X, ImageBgRectf.Height / 2f + ImageBgRectf.Y);
 
-            int TargetWidth = PlatformSpec.RealResolution.Width;
+            int TargetWidth = (int)PlatformSpec.RealResolution.Width;
 
             LastMin = new Vector2((WindowSize.Width - Text2DSource.Width * SpriteScale) / 2f, (WindowSize.Height - Text2DSource.Height * SpriteScale) / 2f);
             UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf, true);

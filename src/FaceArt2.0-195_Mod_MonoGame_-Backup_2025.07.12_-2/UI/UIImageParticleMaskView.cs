@@ -1258,7 +1258,7 @@ namespace XnaUI
 
         public void ClearResult()
         {
-            GraphicsDevice.SetRenderTarget(Text2DResult);
+            GraphicsDevice.SetRenderTarget((RenderTarget2D)Text2DResult);
             GraphicsDevice.Clear(Color.Transparent);
 
             SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
@@ -1291,7 +1291,7 @@ namespace XnaUI
 
         public void SaveResult()
         {
-            GraphicsDevice.SetRenderTarget(Text2DResult);
+            GraphicsDevice.SetRenderTarget((RenderTarget2D)Text2DResult);
             GraphicsDevice.Clear(Color.Transparent);
 
             SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
@@ -1334,7 +1334,7 @@ namespace XnaUI
 
             if (update) //Save
             {
-                GraphicsDevice.SetRenderTarget(Text2DResult);
+                GraphicsDevice.SetRenderTarget((RenderTarget2D)Text2DResult);
                 GraphicsDevice.Clear(Color.Transparent);
 
                 SBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);

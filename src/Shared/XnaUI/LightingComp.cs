@@ -207,7 +207,7 @@ namespace XnaUI
             ItemsRectf_Location = ItemsRectf.Location;
 
             WindowSize = new Sizef(PlatformSpec.RealResolution.Width, PlatformSpec.RealResolution.Height);
-            Vector2 WindowSizeVector2 = WindowSize;
+            Vector2 WindowSizeVector2 = new Vector2(WindowSize.Width, WindowSize.Height);
 
             ScreenCenter = new Vector2((ImageBgRectf.Width) / 2 + ImageBgRectf.X,
                                          (ImageBgRectf.Height) / 2 + ImageBgRectf.Y);

@@ -244,7 +244,7 @@ namespace XnaUI
 
 						Rectf_Location = Rectf.Location;
 						ItemsRectf_Location = ItemsRectf.Location;
-						WindowSize = new Sizef( PlatformSpec.RealResolution.Width, PlatformSpec.RealResolution.Height );
+						this.WindowSize = new Sizef( PlatformSpec.RealResolution.Width, PlatformSpec.RealResolution.Height );
 						Sizef WindowSize = this.WindowSize;
 						ScreenCenter = new Vector2(Rectf.Width / 2f + Rectf.X, Rectf.Height / 2f + Rectf.Y);
 						LastMin = new Vector2((WindowSize.Width - Text2DResult.Width * SpriteScale) / 2f,

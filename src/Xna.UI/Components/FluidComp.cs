@@ -101,7 +101,7 @@ namespace XnaUI
 			Text2DFade.SetData(new int[] { 0 });
 			SizeSource = new Sizef(Text2DSource.Width, Text2DSource.Height);
 			OriginSource = new Vector2(SizeSource.Width / 2, SizeSource.Height / 2);
-			XnaHelper.LoadTexture(out Rt2dIndicator, "Content/ScaleFrame/ScaleFrame.png",generateMipmaps: true);
+			XnaHelper.LoadTexture(out Rt2dIndicator, "Content/ScaleFrame/ScaleFrame.png");
 			LoadComponents();
 			ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
 			RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height);

@@ -159,7 +159,7 @@ namespace XnaUI
 
         private int TCollectionIndex = -1;
 
-        public UIListView_Texture(Game game, Rectanglef rect, List<string> lstTitles, string text2dItemPath, int selectedIndex)
+        public UIListView_Texture(Game game, Rectanglef rect, List<string> lstTitles, string text2dItemPath, int selectedIndex = 0)
             : base(game)
         {
             this.Rectf = rect.Scale(PlatformSpec.Scale);

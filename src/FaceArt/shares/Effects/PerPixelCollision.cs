@@ -256,7 +256,7 @@ namespace SharedClasses
     /// </summary>
     internal static class PinchZoom
     {
-        public static float GetScaleFactor(Vector2 position1, Vector2 position2, Vector2 delta1, Vector2 delta2)
+        public static float GetScaleFactor(this Vector2 position1, Vector2 position2, Vector2 delta1, Vector2 delta2)
         {
             var prevPos1 = position1 - delta1;
             var prevPos2 = position2 - delta2;
@@ -283,7 +283,7 @@ namespace SharedClasses
                 Math.Atan2(previousVector.Y, previousVector.X));
         }
 
-        public static Vector2 GetTranslationDelta(Vector2 position1, Vector2 position2, Vector2 delta1, Vector2 delta2, Vector2 objectPos, float scaleFactor)
+        public static Vector2 GetTranslationDelta(this Vector2 position1, Vector2 position2, Vector2 delta1, Vector2 delta2, Vector2 objectPos, float scaleFactor)
         {
             var prevPos1 = position1 - delta1;
             var prevPos2 = position2 - delta2;

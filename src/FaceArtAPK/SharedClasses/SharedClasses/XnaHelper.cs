@@ -178,6 +178,12 @@ namespace SharedClasses
         } 
         #endregion
 
+        public static Color HexColor(string hex)
+        {
+            uint argb = Convert.ToUInt32(hex.TrimStart('#'), 16);
+            return Color.FromNonPremultiplied((int)(argb >> 16) & 255, (int)(argb >> 8) & 255, (int)argb & 255, (int)(argb >> 24));
+        }
+
         public static float ConvertToRadian(float degree)
         {
             return degree * (float)(Math.PI / 180);
@@ -189,7 +195,7 @@ namespace SharedClasses
         }
 
         #region Scale and Rotation
-        public static Text2d CreateText2d(string Texture, float Size, Vector2 Position, float Rotation, float MinSize = 1f, float MaxSize = 1f)
+        public static Text2d CreateText2d(string Texture, float Size, Vector2 Position, float Rotation = 0, float MinSize = 1f, float MaxSize = 1f)
         {
             Text2d text2d = new Text2d();
             text2d.Index = Index;
@@ -323,7 +329,7 @@ namespace SharedClasses
             LoaddedEffects.Gradient.Parameters["c3"].SetValue(c3);
         }
         public static void DrawItemsBg(ref RenderTarget2D renderTarget, float width, float height, float cornerRadius
-            , float borderThickness, Color bgColor, Color borderColor, Action addDraw)
+            , float borderThickness, Color bgColor, Color borderColor, Action addDraw = null)
         {
             width = renderTarget.Width;
             height = renderTarget.Height;
@@ -547,7 +553,7 @@ namespace SharedClasses
                 height = 1;
             return new RenderTarget2D(graphicsDevice, width, height, false, SurfaceFormat.Color, DepthFormat.None, PlatformSpec.AntiAlising, renderTargetUsage);
         }
-        public static Texture2D CreateTexture2d(GraphicsDevice graphicsDevice, int width, int height)
+        public static Texture2D CreateTexture2d(GraphicsDevice graphicsDevice, int width = 1, int height = 1)
         {
             if (width <= 0)
                 width = 1;

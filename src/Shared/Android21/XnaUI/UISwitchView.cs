@@ -118,7 +118,7 @@ namespace XnaUI
 
         public FloatAnimation TAnimation { get; private set; }
 
-        public UISwitchView(Game game, Rectanglef rect, List<string> lstTextItems, List<string> lstText2dIconPath, int selectedIndex) :base(game)
+        public UISwitchView(Game game, Rectanglef rect, List<string> lstTextItems, List<string> lstText2dIconPath, int selectedIndex = 0) :base(game)
         {
             this.Rectf = rect.Scale(PlatformSpec.Scale);
             this.LstTextItems = lstTextItems;

@@ -150,7 +150,7 @@ namespace XnaUI
 
             OriginSource = new Vector2(Text2DSource.Width / 2f, Text2DSource.Height / 2f);
 
-            XnaHelper.LoadTexture(out Rt2dIndicator, "Content/ScaleFrame/ScaleFrame.png", isLinearFilter: true);
+            XnaHelper.LoadTexture(out Rt2dIndicator, "Content/ScaleFrame/ScaleFrame.png");
             LoadComponents();
 
             ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);

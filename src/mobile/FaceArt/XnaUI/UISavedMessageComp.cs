@@ -49,7 +49,7 @@ public class UISavedMessageComp : DrawableGameComponent
     public Rectanglef Rectf { get; private set; }
     public Rectanglef ItemsRectf { get; private set; }
 
-    public Margin Padding = new Margin(0);
+    public Margin Padding = new Margin(0, 0, 0, 0);
 
     public float BorderThickness = 0f;
     public float CornerRadius = 0f;
