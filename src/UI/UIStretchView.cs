@@ -32,8 +32,8 @@ namespace XnaUI
 
         float TransformXTop;
         float TransformXBottom;
-        float TransformYTop;
-        float TransformYBottom;
+        public float TransformYTop { get; private set; }
+        public float TransformYBottom { get; private set; }
 
         public bool IsDontTouch
         {
@@ -55,7 +55,7 @@ namespace XnaUI
 
         float ScaleText2dArrow;
         Vector2 Text2dArrowOrigin;
-        Sizef SizeText2dArrow;
+        public Sizef SizeText2dArrow { get; private set; }
         public Rectanglef Rectf { get; private set; }
         public Rectanglef ItemsRectf { get; private set; }
         int TCollectionIndex = -1;
