@@ -490,7 +490,7 @@ namespace XnaUI
 
         void SetEffectParameters()
         {
-            EffKaleidoscope.Parameters["Segments"].SetValue((float)Math.Round(Values[0]));
+            EffKaleidoscope.Parameters["segments"].SetValue((float)Math.Round(Values[0]));
             EffKaleidoscope.Parameters["rotate"].SetValue(Values[1]);
             EffKaleidoscope.Parameters["zoom"].SetValue(Values[2]);
             EffKaleidoscope.Parameters["latitude"].SetValue(Values[3]);
