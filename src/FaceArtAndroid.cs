@@ -6,9 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Microsoft.Xna.Framework;
-using Java.Interop;
-using Microsoft.Thekla.Localisation;
-using Android.Text.Util;
 using Android.Content.PM;
 using Android.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -17,8 +14,6 @@ using Microsoft.Xna.Framework.Media;
 using System.Net.NetworkInformation;
 using System.Linq.Expressions;
 using static Android.Resource;
-using Com.Android.Billingclient.Api;
-using Java.Util.Concurrent.Atomic;
 using AndroidX.Activity;
 using AndroidX.Core.SplashScreen;
 

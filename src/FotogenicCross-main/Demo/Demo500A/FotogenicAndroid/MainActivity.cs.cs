@@ -19,7 +19,6 @@ using Android.Net;
 using Android.Text;
 using Android.Graphics;
 using Android.Database;
-using Android.OS.Storage;
 using SharedClasses;
 using FaceArt.Shared;
 using FaceArtAndroid.Shared;
