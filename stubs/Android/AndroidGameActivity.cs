@@ -26,7 +26,6 @@ namespace Microsoft.Xna.Framework
 		{
 			base.OnCreate(savedInstanceState);
 			current = this;
-			TouchPanel.EnableMouseTouchPoint = true;
 		}
 
 		// Called when the screen's metrics are read: the game's constructor reads them for its back buffer, and that is
@@ -47,6 +46,7 @@ namespace Microsoft.Xna.Framework
 			var graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager));
 			graphics.IsFullScreen = false;
 			graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.IsFullScreen = false;
+			TouchPanel.EnableMouseTouchPoint = true;
 			game.Window.TextInput += (sender, e) => InputMethodManager.Type(e.Character);
 			game.Window.KeyUp += (sender, e) =>
 			{
