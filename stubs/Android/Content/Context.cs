@@ -7,7 +7,7 @@ using Android.Content.Res;
 
 namespace Android.Content
 {
-	public abstract class Context : Java.Lang.Object
+	public abstract partial class Context : Java.Lang.Object
 	{
 		public const string ActivityService = "activity";
 		public const string ClipboardService = "clipboard";
@@ -84,7 +84,7 @@ namespace Android.Content
 		public ClipData PrimaryClip { get; set; }
 	}
 
-	public sealed class ClipData : Java.Lang.Object
+	public sealed partial class ClipData : Java.Lang.Object
 	{
 		readonly List<Item> items = new List<Item>();
 
@@ -106,7 +106,7 @@ namespace Android.Content
 			return items[index];
 		}
 
-		public sealed class Item : Java.Lang.Object
+		public sealed partial class Item : Java.Lang.Object
 		{
 			public Item(string text)
 			{

@@ -6,7 +6,7 @@ using Android.OS;
 
 namespace Android.Content
 {
-	public class Intent : Java.Lang.Object, IParcelable
+	public partial class Intent : Java.Lang.Object, IParcelable
 	{
 		public const string ActionMain = "android.intent.action.MAIN";
 		public const string ActionView = "android.intent.action.VIEW";
@@ -106,6 +106,8 @@ namespace Android.Content
 		public override string ToString()
 		{
 			var text = Action ?? "";
+			if (Data != null)
+				text += " " + Data;
 			if (Type != null)
 				text += " type=" + Type;
 			foreach (var extra in Extras)
