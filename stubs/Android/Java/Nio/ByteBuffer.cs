@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Java.Nio
 {
-	public abstract class Buffer : IDisposable
+	public abstract class Buffer : Java.Lang.Object
 	{
 		internal byte[] Array;
 		internal int Pos;
@@ -57,10 +57,6 @@ namespace Java.Nio
 			if (count > Lim - Pos)
 				throw new InvalidOperationException("Buffer overflow");
 			Pos += count;
-		}
-
-		public void Dispose()
-		{
 		}
 	}
 
