@@ -16,11 +16,6 @@ namespace Android.Graphics
 			Bottom = bottom;
 		}
 
-		public static Insets Of(int left, int top, int right, int bottom)
-		{
-			return new Insets(left, top, right, bottom);
-		}
-
 		public static Insets None { get; } = new Insets(0, 0, 0, 0);
 	}
 }
