@@ -60,12 +60,15 @@ namespace Android.Content
 			return File.Create(FileOf(uri));
 		}
 
-		// A new MediaStore.Images row: the file it names under the external storage, e.g. Pictures/Fotogenic/<name>.jpg.
+		// A new MediaStore.Images row: the file it names under the shared storage, e.g. Pictures/Fotogenic/<name>.jpg (the
+		// first folder of the relative path is that public directory, as on Android).
 		public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values)
 		{
-			// the external storage root is the user's home here (as Android.OS.Environment.ExternalStorageDirectory)
-			var dir = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile),
-				values.GetAsString(MediaStore.Images.Media.InterfaceConsts.RelativePath));
+			var relativePath = values.GetAsString(MediaStore.Images.Media.InterfaceConsts.RelativePath).Trim('/');
+			int slash = relativePath.IndexOf('/');
+			var dir = Android.OS.Environment.GetExternalStoragePublicDirectory(slash < 0 ? relativePath : relativePath.Substring(0, slash)).AbsolutePath;
+			if (slash >= 0)
+				dir = Path.Combine(dir, relativePath.Substring(slash + 1));
 			Directory.CreateDirectory(dir);
 			var name = values.GetAsString(MediaStore.Images.Media.InterfaceConsts.DisplayName);
 			if (values.GetAsString(MediaStore.Images.Media.InterfaceConsts.MimeType) == "image/jpeg" && !name.EndsWith(".jpg"))
