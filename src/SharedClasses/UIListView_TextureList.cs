@@ -718,7 +718,7 @@ namespace XnaUI
       /// <summary>
       /// Scrolls to the item in the given time (0 = at once); in Zero mode the item becomes the selected one.
       /// </summary>
-      public void SelectValue(float selectValue, float duralation)
+      public void SelectValue(float selectValue, float duralation = 0)
       {
          if (SliderTransformMode == SliderTransformModes.Zero)
             SelectedIndex = (int)selectValue;

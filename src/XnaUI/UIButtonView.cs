@@ -193,7 +193,7 @@ namespace XnaUI
         {
             return Clicked == null ? new Delegate[0] : Clicked.GetInvocationList();
         }
-        public void SetMatrixAnimation(AnimationFunction sAnimFunc, AnimationFunction tAnimFunc, float sFrom, float sTo, Vector2 tFrom, Vector2 tTo, float duralation, float delay, bool isHide = false, bool isDispose = false)
+        public void SetMatrixAnimation(AnimationFunction animFuncScale, AnimationFunction animFuncTransform, float sFrom, float sTo, Vector2 tFrom, Vector2 tTo, float duralation, float delay, bool isHide = false, bool isDispose = false)
         {
             if (IsDisposing) return;
 
@@ -210,8 +210,8 @@ namespace XnaUI
 
             IsComponentAnimation = true;
 
-            ScaleAnimation.Init(sFrom, sTo, sAnimFunc, duralation, false, false, delay);
-            TransformAnimation.Init(tFrom, tTo, tAnimFunc, duralation, false, false, delay);
+            ScaleAnimation.Init(sFrom, sTo, animFuncScale, duralation, false, false, delay);
+            TransformAnimation.Init(tFrom, tTo, animFuncTransform, duralation, false, false, delay);
         }
 
         private void ComponentAnimation(GameTime gameTime)

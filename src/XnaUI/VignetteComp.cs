@@ -109,7 +109,7 @@ namespace XnaUI
         public float FullScreenScaledHeight { get; private set; }
 
         public float MinScale;
-        public float MaxScale = PlatformSpec.ImageMaxScaleValue;
+        public float MaxScale = PlatformSpec.MaxScale;
         public float FadeAnimDuralation = 0.4f;
 
 

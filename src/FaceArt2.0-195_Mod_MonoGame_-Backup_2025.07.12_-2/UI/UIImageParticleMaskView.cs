@@ -1345,7 +1345,7 @@ namespace XnaUI
             }
             else
             {
-                GraphicsDevice.SetRenderTarget(Text2DEff);
+                GraphicsDevice.SetRenderTarget((RenderTarget2D)Text2DEff);
                 GraphicsDevice.Clear(Color.Transparent);
 
                 SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);

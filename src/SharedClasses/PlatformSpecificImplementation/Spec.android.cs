@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Media;
 using FaceArt;
 using XNAAnimation;
 using Microsoft.Xna.Framework.Input;
-using SharedClasses.PlatformSpecificImplementation;
 using System.Collections;
 using Android.App;
 using Android.Content;

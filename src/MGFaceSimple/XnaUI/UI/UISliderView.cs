@@ -312,7 +312,7 @@ namespace XnaUI
 			}
 		}
 
-		public void SetMatrixAnimation(AnimationFunction sAnimFunc, AnimationFunction tAnimFunc, float sFrom, float sTo
+		public void SetMatrixAnimation(AnimationFunction animFuncScale, AnimationFunction animFuncTransform, float sFrom, float sTo
 									   ,Vector2 tFrom, Vector2 tTo, float duralation, float delay, bool isHide = false
 									   , bool isDispose = false)
 		{
@@ -326,8 +326,8 @@ namespace XnaUI
 			IsDispose = isDispose;
 			IsComponentAnimation = true;
 
-			ScaleAnimationComp.Init(sFrom, sTo, sAnimFunc, duralation, false, false, delay);
-			TransformAnimationComp.Init(tFrom, tTo, tAnimFunc, duralation, false, false, delay);
+			ScaleAnimationComp.Init(sFrom, sTo, animFuncScale, duralation, false, false, delay);
+			TransformAnimationComp.Init(tFrom, tTo, animFuncTransform, duralation, false, false, delay);
 		}
 
 		void ComponentAnimation(GameTime gameTime)

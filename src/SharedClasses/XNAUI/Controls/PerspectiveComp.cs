@@ -205,7 +205,7 @@ namespace XnaUI
         private void LoadBgClip()
         {
             float topbarheight = (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale;
-            int width = PlatformSpec.RealResolution.Width;
+            int width = (int)PlatformSpec.RealResolution.Width;
             int height = (int)(PlatformSpec.RealResolution.Height - topbarheight);
             Vector2 bgRatio = new Vector2(PlatformSpec.RealResolution.Width / BGComp.Text2dBlur.Width, PlatformSpec.RealResolution.Height / BGComp.Text2dBlur.Height);
             BgPos = new Vector2(0, topbarheight);
