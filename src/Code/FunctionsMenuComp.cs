@@ -239,7 +239,7 @@ namespace XnaUI
             float aspectRatioFrame = (float)Text2dHelpImageFrame.Width / (float)Text2dHelpImageFrame.Height;
             // Calculate the adjusted height based on available width and aspect ratio
 
-            float adjustHeight = ((BtnClose_Rect.Y + 30) * PlatformSpec.Scale);
+            float adjustHeight = (SliderMenu_Rect.Y * PlatformSpec.Scale);
             adjustHeight -= topp;
 
             float adjustWidth = adjustHeight * aspectRatioFrame;

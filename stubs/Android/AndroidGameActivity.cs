@@ -19,8 +19,12 @@ namespace Microsoft.Xna.Framework
 		static readonly Func<Game> currentGame = (Func<Game>)typeof(Game)
 			.GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetMethod
 			.CreateDelegate(typeof(Func<Game>));
+		// DesktopGL makes no touches of the mouse: TouchPanelState.AddEvent (internal) takes the mouse's as a finger's.
+		static readonly MethodInfo addTouchEvent = typeof(TouchPanelState).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Instance,
+			new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) });
 		static AndroidGameActivity current;
 		Game game;
+		MouseState lastMouse;
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
@@ -56,6 +60,21 @@ namespace Microsoft.Xna.Framework
 			game.Components.Add(new UiThread(game, this));
 		}
 
+		// The mouse's left button is the finger: it presses, moves and lifts a touch each frame it changes.
+		void UpdateFinger()
+		{
+			var mouse = Mouse.GetState();
+			var position = new Vector2(mouse.X, mouse.Y);
+			bool isDown = mouse.LeftButton == ButtonState.Pressed, wasDown = lastMouse.LeftButton == ButtonState.Pressed;
+			if (isDown || wasDown)
+			{
+				var state = !wasDown ? TouchLocationState.Pressed : !isDown ? TouchLocationState.Released : TouchLocationState.Moved;
+				if (state != TouchLocationState.Moved || mouse.Position != lastMouse.Position)
+					addTouchEvent.Invoke(TouchPanel.GetState(game.Window), new object[] { 0, state, position, true });
+			}
+			lastMouse = mouse;
+		}
+
 		internal override void OnHome()
 		{
 			game?.Exit();
@@ -81,6 +100,7 @@ namespace Microsoft.Xna.Framework
 					activity.ContentView?.DispatchLayout();
 					Android.App.Application.DispatchActivityStarted(activity);
 				}
+				activity.UpdateFinger();
 				Android.App.Activity.RunPostedActions();
 			}
 		}
