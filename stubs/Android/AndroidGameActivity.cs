@@ -19,9 +19,6 @@ namespace Microsoft.Xna.Framework
 		static readonly Func<Game> currentGame = (Func<Game>)typeof(Game)
 			.GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetMethod
 			.CreateDelegate(typeof(Func<Game>));
-		// DesktopGL makes no touches of the mouse: TouchPanelState.AddEvent (internal) takes the mouse's as a finger's.
-		static readonly MethodInfo addTouchEvent = typeof(TouchPanelState).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Instance,
-			new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) });
 		static AndroidGameActivity current;
 		Game game;
 		MouseState lastMouse;
@@ -70,7 +67,7 @@ namespace Microsoft.Xna.Framework
 			{
 				var state = !wasDown ? TouchLocationState.Pressed : !isDown ? TouchLocationState.Released : TouchLocationState.Moved;
 				if (state != TouchLocationState.Moved || mouse.Position != lastMouse.Position)
-					addTouchEvent.Invoke(TouchPanel.GetState(game.Window), new object[] { 0, state, position, true });
+					TouchPanelExtensions.AddNativeTouch(game.Window, state, position);
 			}
 			lastMouse = mouse;
 		}

@@ -15,6 +15,10 @@ namespace Microsoft.Xna.Framework.Input.Touch
 		static readonly FieldInfo TouchStateField = typeof(TouchPanelState).GetField("_touchState", BindingFlags.NonPublic | BindingFlags.Instance);
 		static readonly PropertyInfo TimestampProperty = typeof(TouchPanelState).GetProperty("CurrentTimestamp", BindingFlags.NonPublic | BindingFlags.Static);
 
+		static readonly MethodInfo AddEventMethod = typeof(TouchPanelState).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Instance,
+			new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) });
+		static int nativeTouches;
+
 		static TimeSpan checkedFrame = TimeSpan.MinValue;
 		static (int Id, TouchLocationState State, Vector2 Position)[] lastTouches = Array.Empty<(int, TouchLocationState, Vector2)>();
 		static bool isChanged;
@@ -29,6 +33,13 @@ namespace Microsoft.Xna.Framework.Input.Touch
 					return new List<TouchLocation>();
 				return (List<TouchLocation>)TouchStateField.GetValue(TouchPanel.GetState(window));
 			}
+		}
+
+		// A finger of the device (DesktopGL makes no touches of its own): TouchPanelState.AddEvent (internal) takes it.
+		internal static void AddNativeTouch(GameWindow window, TouchLocationState state, Vector2 position)
+		{
+			nativeTouches += state == TouchLocationState.Pressed ? 1 : state == TouchLocationState.Released ? -1 : 0;
+			AddEventMethod.Invoke(TouchPanel.GetState(window), new object[] { 0, state, position, true });
 		}
 
 		extension(TouchPanel)
@@ -54,8 +65,8 @@ namespace Microsoft.Xna.Framework.Input.Touch
 			// The touches TouchPanel's state holds down (a touch released and not yet given out is not down).
 			public static int TouchesCount => CurrentTouches.Count(t => t.State != TouchLocationState.Released);
 
-			// The fingers down on the device: the mouse's left button.
-			public static int NativeTouchesCount => Mouse.GetState().LeftButton == ButtonState.Pressed ? 1 : 0;
+			// The fingers down on the device (the mouse's left button here).
+			public static int NativeTouchesCount => nativeTouches;
 
 			// Drops the touches TouchPanel still holds, so the next GetState starts from the fingers that move again.
 			public static void ResetAllTouches()
