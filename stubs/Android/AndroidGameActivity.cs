@@ -4,6 +4,7 @@
 // keyboard's EditText, and the game's thread is the UI thread.
 using System;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Android.OS;
 using Android.Views;
 using Android.Views.InputMethods;
@@ -22,9 +23,14 @@ namespace Microsoft.Xna.Framework
 		// DesktopGL makes no touches of the mouse: TouchPanelState.AddEvent (internal) takes the mouse's as a finger's.
 		static readonly MethodInfo addTouchEvent = typeof(TouchPanelState).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Instance,
 			new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) });
+		// DesktopGL's Mouse reads SDL's global pointer, which X (Xvfb) does not move while a button is held; SDL's window
+		// pointer follows the motion events.
+		[DllImport("libSDL2-2.0.so.0")]
+		static extern uint SDL_GetMouseState(out int x, out int y);
 		static AndroidGameActivity current;
 		Game game;
 		MouseState lastMouse;
+		Vector2 lastPosition;
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
@@ -64,15 +70,17 @@ namespace Microsoft.Xna.Framework
 		void UpdateFinger()
 		{
 			var mouse = Mouse.GetState();
-			var position = new Vector2(mouse.X, mouse.Y);
+			SDL_GetMouseState(out int x, out int y);
+			var position = new Vector2(x, y);
 			bool isDown = mouse.LeftButton == ButtonState.Pressed, wasDown = lastMouse.LeftButton == ButtonState.Pressed;
 			if (isDown || wasDown)
 			{
 				var state = !wasDown ? TouchLocationState.Pressed : !isDown ? TouchLocationState.Released : TouchLocationState.Moved;
-				if (state != TouchLocationState.Moved || mouse.Position != lastMouse.Position)
+				if (state != TouchLocationState.Moved || position != lastPosition)
 					addTouchEvent.Invoke(TouchPanel.GetState(game.Window), new object[] { 0, state, position, true });
 			}
 			lastMouse = mouse;
+			lastPosition = position;
 		}
 
 		internal override void OnHome()
