@@ -317,7 +317,7 @@ namespace XnaUI
             RangeSlider = new UIRangeSliderView(Game, RangeSliderRectf, 50, 0, 100)
             {
                 Text2dGraph = Rt2DChartR,
-                SpriteEffectGraph = SpriteEffects.FlipHorizontally,
+                SpriteEffectGraph = SpriteEffects.FlipVertically,
                 BorderThickness = 1 * PlatformSpec.Scale,
                 ThumbLineThickness = 1 * PlatformSpec.Scale,
                 ThumbScaleG = 1f,
@@ -674,7 +674,7 @@ namespace XnaUI
             {
                 ChartMaxValue = 3000;
             }
-            RangeSlider.SpriteEffectGraph = SpriteEffects.FlipHorizontally;
+            RangeSlider.SpriteEffectGraph = SpriteEffects.FlipVertically;
             PathPointsR = CalcPointsFast(ArrHistogramR);
             PathPointsG = CalcPointsFast(ArrHistogramG);
             PathPointsB = CalcPointsFast(ArrHistogramB);
