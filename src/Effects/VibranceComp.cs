@@ -1112,7 +1112,7 @@ namespace XnaUI
         {
             GraphicsDevice.SetRenderTarget(Text2DEff);
             GraphicsDevice.Clear(Color.White);
-            SBatch.Begin(SpriteSortMode.FrontToBack, PlatformSpec.BlendState);
+            SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
             {
                 EffVibrance.Parameters["intensity"].SetValue(VibranceValue);
                 EffVibrance.Parameters["inputTextureMask"].SetValue(Text2dPoint);
@@ -1139,7 +1139,7 @@ namespace XnaUI
                 SpriteEffects.None, 0);
             SBatch.End();
 
-            SBatch.Begin(SpriteSortMode.FrontToBack, PlatformSpec.BlendState);
+            SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
 
             EffVibrance.Parameters["intensity"].SetValue(VibranceValue);
             EffVibrance.Parameters["inputTextureMask"].SetValue(

@@ -1001,7 +1001,7 @@ namespace XnaUI
             // ------------------ HUE ------------------
             GraphicsDevice.SetRenderTarget(Text2DEff);
             GraphicsDevice.Clear(Color.White);
-            SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState);
+            SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
             LoaddedEffects.Hue.Parameters["hue"].SetValue(HueValue);
             LoaddedEffects.Hue.CurrentTechnique.Passes[0].Apply();
             SBatch.Draw(text2d, Vector2.Zero, Color.White);

@@ -1081,7 +1081,7 @@ namespace XnaUI
         {
             GraphicsDevice.SetRenderTarget(Text2DEff);
             GraphicsDevice.Clear(Color.White);
-            SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState);
+            SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
             EffChannelMixer.Parameters["inputTextureMask"].SetValue(Text2dPoint);
             EffChannelMixer.CurrentTechnique.Passes[0].Apply();
             SBatch.Draw(text2d, Vector2.Zero,
@@ -1098,7 +1098,7 @@ namespace XnaUI
                         new Rectangle?(SourceRect), Color.White, 0f, Vector2.Zero, ImageMaskView.SpriteScale, SpriteEffects.None, 0f);
             SBatch.End();
 
-            SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState);
+            SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
             EffChannelMixer.Parameters["inputTextureMask"].SetValue(ImageMaskView.PaintView.RT2dPaintBackup);
             EffChannelMixer.CurrentTechnique.Passes[0].Apply();
             SBatch.Draw(text2d, SpritePos + Rectf.Location,
