@@ -502,7 +502,7 @@ namespace XnaUI
                 bool isDrag = ((!isPrevLocationValid) && (IsTouchCaptured && (PrevLoc.State == TouchLocationState.Moved || PrevLoc.State == TouchLocationState.Pressed)));
                 bool isDragCompleted = TouchLoc.State == TouchLocationState.Released && IsTouchCaptured;
 
-                if ((!isPrevLocationValid)) {
+                if ((isPrevLocationValid)) {
                     IsTouchCaptured = true;
                     if (SmallMoveForDragStarted) 
                         SmallMove = true;
