@@ -140,7 +140,7 @@ namespace XnaUI
             var isPro = LstPro[SelectedGroup].Value[SelectedFunc[SelectedGroup]];
             Texture2D helpImage;
             XnaHelper.LoadTexture(out helpImage, @"Content/HelpImages/" + "HelpImage-" + compName.Replace(" ", "") + ".jpg",
-                false, false, false, false, false, false);
+                false, false, true, false, false, false);
             StartComponent(compName, isPro, helpImage, compName.Replace(" ", "") + macroSuffix);
         }
 
