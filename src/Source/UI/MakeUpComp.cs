@@ -557,6 +557,7 @@ namespace XnaUI
             ListViewColors = new UIListView_ColorList(Game, ListViewRect, lstColorTexts, lstColorList, colopSelectedIndex)
             {
                 FullText = "Light Leaks 999999",
+                Padding = SharedClasses.Margin.Empty,
                 AnimationBlurEffect = PlatformSpec.AnimationBlurEffect,
                 IsUnselectItemIsPointOutSide = false,
                 TextCenter = 1f,
