@@ -1,4 +1,5 @@
-// Tilt-shift mask: lineColor with alpha 0 within width of the line through point1 and point2, rising over feather.
+// Tilt-shift mask: lineColor (opaque) within width of the segment point1-point2, fading out over feather; a point
+// pair close together gives a round spot, width 0 with a small feather a guide line.
 //param float feather
 //param float3 lineColor
 //param float2 point1
@@ -6,10 +7,10 @@
 //param float width
 void main()
 {
-    vec2 uv = vTexCoord0.xy;
-    vec2 dir = point2 - point1;
-    vec2 n = length(dir) > 1e-5 ? normalize(vec2(-dir.y, dir.x)) : vec2(0.0, 1.0);
-    float d = abs(dot(uv - point1, n));
-    float a = smoothstep(width, width + max(feather, 1e-4), d) * vFrontColor.a;
+    vec2 pa = vTexCoord0.xy - point1;
+    vec2 ba = point2 - point1;
+    float h = clamp(dot(pa, ba) / max(dot(ba, ba), 1e-10), 0.0, 1.0);
+    float d = length(pa - ba * h);
+    float a = (1.0 - smoothstep(width, width + max(feather, 1e-4), d)) * vFrontColor.a;
     gl_FragColor = vec4(lineColor * a, a);
 }
