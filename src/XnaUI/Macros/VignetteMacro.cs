@@ -18,16 +18,16 @@ namespace XnaUI
                 return new TouchCollection[]
                 {
                     new TouchCollection(new TouchLocation[0]),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(130f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(122.5f, 476f), TouchLocationState.Pressed, new Vector2(130f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(115f, 476f), TouchLocationState.Moved, new Vector2(122.5f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(107.5f, 476f), TouchLocationState.Moved, new Vector2(115f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(100f, 476f), TouchLocationState.Moved, new Vector2(107.5f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(92.5f, 476f), TouchLocationState.Moved, new Vector2(100f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(85f, 476f), TouchLocationState.Moved, new Vector2(92.5f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(77.5f, 476f), TouchLocationState.Moved, new Vector2(85f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(70f, 476f), TouchLocationState.Moved, new Vector2(77.5f, 476f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(70f, 476f), TouchLocationState.Moved, new Vector2(70f, 476f)) })
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(120f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(112.5f, 450f), TouchLocationState.Pressed, new Vector2(120f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(105f, 450f), TouchLocationState.Moved, new Vector2(112.5f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(97.5f, 450f), TouchLocationState.Moved, new Vector2(105f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(90f, 450f), TouchLocationState.Moved, new Vector2(97.5f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(82.5f, 450f), TouchLocationState.Moved, new Vector2(90f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(75f, 450f), TouchLocationState.Moved, new Vector2(82.5f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(67.5f, 450f), TouchLocationState.Moved, new Vector2(75f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(60f, 450f), TouchLocationState.Moved, new Vector2(67.5f, 450f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(60f, 450f), TouchLocationState.Moved, new Vector2(60f, 450f)) })
                 };
             }
         }
