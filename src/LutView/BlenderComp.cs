@@ -1843,7 +1843,6 @@ namespace XnaUI
                 SBatch.End();
             }
 
-            SBatch.End();
 
             base.Draw(gameTime);
         }
