@@ -617,7 +617,7 @@ namespace XnaUI
 
             int xframe = 8;
             int yframe = 6;
-            int thumbCount = 48;
+            int thumbCount = MaskPaths.Length;
             Texture2D thumbs = null;
             LoadTexture(out thumbs, "Content/Textures/Mask/thumb.png");
 

@@ -603,7 +603,7 @@ namespace XnaUI
             List<Texture2D> textures = new List<Texture2D>();
             int countX = 8;
             int countY = 6;
-            int countMax = 48;
+            int countMax = MaskPaths.Length;
             Texture2D maskImage = null;
             XnaHelper.LoadTexture(out maskImage, "Content/Textures/Mask/thumb.png");
             int ww = maskImage.Width / (countX);
