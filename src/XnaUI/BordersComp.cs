@@ -273,7 +273,7 @@ namespace XnaUI
             var patterns = new List<Texture2D>();
             int itemW = 7, itemH = 5;
 
-            int itemCount = 34;
+            int itemCount = BorderPaths.Length;
             Texture2D pattH = null;
             XnaHelper.LoadTexture(out pattH, "Content/Textures/Pattern/thumb.png");
             int w = pattH.Width / itemW, h = pattH.Height / itemH, index = 0;
@@ -1240,7 +1240,7 @@ namespace XnaUI
             {
                 for (float j = 0; j < zoomHeight; j++)
                 {
-                    SBatch.Draw(Text2DPattern, new Vector2(i * texturePatternTileSize.Width, j * texturePatternTileSize.Height), null, SelectedColor, 0, Vector2.Zero, textureScale, SpriteEffects.None, 0);
+                    SBatch.Draw(Text2DPattern, new Vector2(i * texturePatternTileSize.Width, j * texturePatternTileSize.Height), null, Color.White, 0, Vector2.Zero, textureScale, SpriteEffects.None, 0);
                 }
             }
 
