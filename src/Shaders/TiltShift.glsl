@@ -1,5 +1,4 @@
-// Tilt-shift mask: lineColor (opaque) within width of the segment point1-point2, fading out over feather; a point
-// pair close together gives a round spot, width 0 with a small feather a guide line.
+// Tilt-shift mask: lineColor with alpha 1 within width/2 of the segment point1-point2, falling to 0 over feather.
 //param float feather
 //param float3 lineColor
 //param float2 point1
@@ -7,10 +6,10 @@
 //param float width
 void main()
 {
-    vec2 pa = vTexCoord0.xy - point1;
-    vec2 ba = point2 - point1;
-    float h = clamp(dot(pa, ba) / max(dot(ba, ba), 1e-10), 0.0, 1.0);
-    float d = length(pa - ba * h);
-    float a = (1.0 - smoothstep(width, width + max(feather, 1e-4), d)) * vFrontColor.a;
+    vec2 uv = vTexCoord0.xy;
+    vec2 dir = point2 - point1;
+    float t = clamp(dot(uv - point1, dir) / max(dot(dir, dir), 1e-10), 0.0, 1.0);
+    float d = length(uv - (point1 + dir * t));
+    float a = (1.0 - smoothstep(width * 0.5, width * 0.5 + max(feather, 1e-4), d)) * vFrontColor.a;
     gl_FragColor = vec4(lineColor * a, a);
 }
