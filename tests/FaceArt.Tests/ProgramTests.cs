@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FaceArt.Shared;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Plugin.InAppBilling;
+using SharedClasses;
+using SkiaSharp;
+using XNAAnimation;
+using XnaUI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace FaceArt.Tests
+{
+	[Collection("Program")]
+	public class ProgramTests
+	{
+		readonly ProgramFixture program;
+		readonly ITestOutputHelper output;
+
+		public ProgramTests(ProgramFixture program, ITestOutputHelper output)
+		{
+			this.program = program;
+			this.output = output;
+		}
+
+		FunctionsMenuComp OpenToolMenu()
+		{
+			var mainComp = program.Find<MainComp>();
+			program.WaitFor(() => !ProgramFixture.Field<FloatAnimation>(mainComp, "CloseAnimation").IsAnimation);
+			program.Tap(ProgramFixture.Field<UIButtonView>(mainComp, "BtnFuncsMenu"));
+			return OpenToolMenuShown();
+		}
+
+		FunctionsMenuComp OpenToolMenuShown()
+		{
+			FunctionsMenuComp menu = null;
+			program.WaitFor(() => (menu = program.Game.Components.OfType<FunctionsMenuComp>().FirstOrDefault(m => !m.IsDisposing)) != null);
+			program.WaitFor(() => !ProgramFixture.Field<Vector2Animation>(menu, "TransformAnimationText2dHelpImage").IsAnimation);
+			return menu;
+		}
+
+		// The component a tool opened: the one with OK and Cancel buttons.
+		DrawableGameComponent OpenedTool() => program.Run(() => program.Game.Components.OfType<DrawableGameComponent>()
+			.FirstOrDefault(c => c.Enabled && c.GetType().GetProperty("CancelButton") != null && !(c is FunctionsMenuComp)
+				&& c.GetType().GetProperty("IsDisposing")?.GetValue(c) is not true));
+
+		void CancelTool(DrawableGameComponent tool)
+		{
+			program.Run(() => ((UIButtonView)tool.GetType().GetProperty("CancelButton").GetValue(tool)).FireButtonClicked(false));
+			program.WaitFor(() => program.Find<MainComp>() != null, 30);
+		}
+
+		static List<KeyValuePair<string, string[]>> Tools(FunctionsMenuComp menu) => ProgramFixture.Field<List<KeyValuePair<string, string[]>>>(menu, "LstFuncs");
+
+		static bool IsProTool(FunctionsMenuComp menu, int group, int index) =>
+			ProgramFixture.Field<List<KeyValuePair<string, bool[]>>>(menu, "LstPro")[group].Value[index];
+
+		[Fact]
+		public void SharedPhotoOpensInMainComp()
+		{
+			using var bitmap = SKBitmap.Decode(ProgramFixture.Photo);
+			var result = program.Run(() => LoaddedEffects.Text2DResult);
+			Assert.Equal(bitmap.Width, result.Width);
+			Assert.Equal(bitmap.Height, result.Height);
+		}
+
+		[Fact]
+		public void EveryToolOpensItsComponentOrThePurchaseDialog()
+		{
+			var menu = OpenToolMenu();
+			var tools = Tools(menu);
+			for (int group = 0; group < tools.Count; group++)
+			{
+				for (int index = 0; index < tools[group].Value.Length; index++)
+				{
+					var name = tools[group].Value[index];
+					bool isPro = IsProTool(menu, group, index);
+					output.WriteLine(name);
+					program.Run(() => menu.StartComponent(name, isPro));
+					if (isPro)
+					{
+						program.WaitFor(() => program.Find<UIInAppDialogSubscription>() != null);
+						Assert.Null(OpenedTool());
+						program.WaitFor(() => program.Find<UIInAppDialogSubscription>() == null, 30);
+						// No network here: the dialog's answer is a message, which the user closes.
+						program.WaitFor(() => program.IsAsking);
+						program.Type("1");
+						continue;
+					}
+					// A tool that blends a second photo (Blender) asks the photo picker for it first.
+					program.WaitFor(() => OpenedTool() != null || program.IsAsking);
+					if (program.IsAsking)
+						program.Type(ProgramFixture.Photo);
+					program.WaitFor(() => OpenedTool() != null);
+					CancelTool(OpenedTool());
+					menu = OpenToolMenu();
+				}
+			}
+			program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnClose"));
+			program.WaitFor(() => program.Find<MainComp>() != null);
+		}
+
+		[Fact]
+		public void ARestoredPurchaseUnlocksTheProTools()
+		{
+			var purchase = new InAppBillingPurchase { ProductId = "fotogenicpro", TransactionIdentifier = "test", State = PurchaseState.Purchased, TransactionDateUtc = DateTime.UtcNow };
+			InAppBillingImplementation.Purchases[ItemType.InAppPurchase].Add(purchase);
+			try
+			{
+				program.Run(() => new AppNetworkCallback().OnAvailable(null));
+				program.Run(() => ((Game1)program.Game).RestoreInApp());
+				program.WaitFor(() => PlatformSpec.IsPro);
+
+				var menu = OpenToolMenu();
+				program.Run(() => menu.StartComponent("  Clone", true));
+				program.WaitFor(() => OpenedTool() is CloneComp);
+				CancelTool(OpenedTool());
+			}
+			finally
+			{
+				InAppBillingImplementation.Purchases[ItemType.InAppPurchase].Clear();
+				program.Run(() => { PlatformSpec.IsProPermanent = false; new AppNetworkCallback().OnUnavailable(); });
+			}
+		}
+
+		[Fact]
+		public void SaveWritesTheEditedPhotoAsJpeg()
+		{
+			var folder = Path.Combine(program.Home, "Pictures", "Fotogenic");
+			int before = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.jpg").Length : 0;
+			program.Tap(ProgramFixture.Field<UIButtonView>(program.Find<MainComp>(), "BtnSaveMenu"));
+			program.WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder, "*.jpg").Length > before, 30);
+
+			var saved = Directory.GetFiles(folder, "*.jpg").OrderBy(File.GetLastWriteTimeUtc).Last();
+			using var bitmap = SKBitmap.Decode(saved);
+			var result = program.Run(() => LoaddedEffects.Text2DResult);
+			Assert.Equal(result.Width, bitmap.Width);
+			Assert.Equal(result.Height, bitmap.Height);
+
+			// Then the share screen opens; Home goes back to the photo.
+			program.WaitFor(() => program.Find<ShareResultComp>() != null, 30);
+			program.Tap(ProgramFixture.Field<UIButtonView>(program.Find<ShareResultComp>(), "BtnHome"));
+			program.WaitFor(() => program.Find<MainComp>() != null, 30);
+		}
+
+		[Fact]
+		public void PlayButtonPlaysTheToolsDemo()
+		{
+			bool finished = false;
+			EventHandler onFinished = (s, e) => finished = true;
+			TouchMacroComp.MacroFinished += onFinished;
+			try
+			{
+				// The menu opens on the tool chosen last: Stretch, whose help image has one Play button.
+				program.Run(() =>
+				{
+					typeof(FunctionsMenuComp).GetField("SelectedGroup", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+					ProgramFixture.Field<int[]>(typeof(FunctionsMenuComp), "SelectedFunc")[0] = 3;
+				});
+				var menu = OpenToolMenu();
+				program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnPlay"));
+				program.WaitFor(() => program.Find<TouchMacroComp>() != null);
+				program.WaitFor(() => finished, 150);
+				// Cancel after a demo goes back to the tool menu, whose Close goes back to the photo.
+				var tool = OpenedTool();
+				program.Run(() => ((UIButtonView)tool.GetType().GetProperty("CancelButton").GetValue(tool)).FireButtonClicked(false));
+				program.WaitFor(() => program.Find<FunctionsMenuComp>() != null, 30);
+				program.Tap(ProgramFixture.Field<UIButtonView>(OpenToolMenuShown(), "BtnClose"));
+				program.WaitFor(() => program.Find<MainComp>() != null, 30);
+			}
+			finally
+			{
+				TouchMacroComp.MacroFinished -= onFinished;
+			}
+		}
+
+
+		[Fact]
+		public void StringsGiveTheEnglishTextOrMarkAMissingKey()
+		{
+			Assert.Equal("Dodge Burn", program.Run(() => Strings.GetString(" Dodge Burn")));
+			Assert.Equal(" ??? => NoSuchKey", program.Run(() => Strings.GetString("NoSuchKey")));
+		}
+
+		[Fact]
+		public void TextIsDrawnIntoATexture()
+		{
+			// The caption and bubble settings draw their text this way; an empty text gives a clear texture.
+			long Ink(string text)
+			{
+				var (width, height, rgba) = PlatformSpec.DrawText(text, "abel", 1, false, 200, 60);
+				Assert.Equal(width * height * 4, rgba.Length);
+				long alpha = 0;
+				for (int i = 3; i < rgba.Length; i += 4)
+					alpha += rgba[i];
+				return alpha;
+			}
+			Assert.True(Ink("Hi") > 0);
+			Assert.Equal(0, Ink(""));
+		}
+
+		[Fact]
+		public void EveryPackedEffectLoadsAndDrawsEachPass()
+		{
+			foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Content/Shaders"), "*.glx"))
+			{
+				program.Run(() =>
+				{
+					XnaHelper.LoadEffect(out Effect effect, "Content/Shaders/" + Path.GetFileName(file));
+					foreach (var pass in effect.CurrentTechnique.Passes)
+					{
+						LoaddedEffects.SBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
+						pass.Apply();
+						LoaddedEffects.SBatch.Draw(LoaddedEffects.Text2DResult, new Rectangle(0, 0, 4, 4), Color.White);
+						LoaddedEffects.SBatch.End();
+					}
+				});
+			}
+		}
+	}
+}
