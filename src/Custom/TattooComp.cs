@@ -2119,7 +2119,6 @@ namespace XnaUI
 
             }
 
-            SBatch.End();
 
 
 

@@ -69,8 +69,9 @@ namespace FaceArt.Tests
 			Assert.Equal(bitmap.Height, result.Height);
 		}
 
-		[Fact]
-		public void EveryToolOpensItsComponentOrThePurchaseDialog()
+		// Opens each tool of the menu (or only those named) in turn and cancels it; a Pro tool opens the purchase dialog
+		// instead while the user has not paid.
+		void OpenEveryTool(ICollection<string> only = null)
 		{
 			var menu = OpenToolMenu();
 			var tools = Tools(menu);
@@ -80,9 +81,11 @@ namespace FaceArt.Tests
 				{
 					var name = tools[group].Value[index];
 					bool isPro = IsProTool(menu, group, index);
+					if (only != null && !only.Contains(name))
+						continue;
 					output.WriteLine(name);
 					program.Run(() => menu.StartComponent(name, isPro));
-					if (isPro)
+					if (isPro && !PlatformSpec.IsPro)
 					{
 						program.WaitFor(() => program.Find<UIInAppDialogSubscription>() != null);
 						Assert.Null(OpenedTool());
@@ -106,8 +109,20 @@ namespace FaceArt.Tests
 		}
 
 		[Fact]
-		public void ARestoredPurchaseUnlocksTheProTools()
+		public void EveryToolOpensItsComponentOrThePurchaseDialog()
 		{
+			OpenEveryTool();
+		}
+
+		[Fact]
+		public void ARestoredPurchaseOpensEveryProTool()
+		{
+			var menu = OpenToolMenu();
+			var proTools = Tools(menu).SelectMany((group, g) => group.Value.Where((name, i) => IsProTool(menu, g, i))).ToList();
+			proTools.Remove(" Text on Path"); // open: its eraser preview draws a brush texture the text brush lacks (README)
+			program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnClose"));
+			program.WaitFor(() => program.Find<MainComp>() != null);
+
 			var purchase = new InAppBillingPurchase { ProductId = "fotogenicpro", TransactionIdentifier = "test", State = PurchaseState.Purchased, TransactionDateUtc = DateTime.UtcNow };
 			InAppBillingImplementation.Purchases[ItemType.InAppPurchase].Add(purchase);
 			try
@@ -116,10 +131,7 @@ namespace FaceArt.Tests
 				program.Run(() => ((Game1)program.Game).RestoreInApp());
 				program.WaitFor(() => PlatformSpec.IsPro);
 
-				var menu = OpenToolMenu();
-				program.Run(() => menu.StartComponent("  Clone", true));
-				program.WaitFor(() => OpenedTool() is CloneComp);
-				CancelTool(OpenedTool());
+				OpenEveryTool(proTools);
 			}
 			finally
 			{

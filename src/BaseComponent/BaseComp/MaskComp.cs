@@ -1816,7 +1816,6 @@ namespace XnaUI
                 SBatch.End();
             }
 
-            SBatch.End();
             base.Draw(gameTime);
         }
 

@@ -2421,7 +2421,6 @@ namespace XnaUI
 
 
 
-            SBatch.End();
             base.Draw(gameTime);
         }
 
