@@ -119,7 +119,7 @@ namespace FaceArt.Tests
 		{
 			var menu = OpenToolMenu();
 			var proTools = Tools(menu).SelectMany((group, g) => group.Value.Where((name, i) => IsProTool(menu, g, i))).ToList();
-			proTools.Remove(" Text on Path"); // open: its eraser preview draws a brush texture the text brush lacks (README)
+			proTools.Remove(" Text on Path"); // opens its text dialog over itself, so its Cancel is not the way out
 			program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnClose"));
 			program.WaitFor(() => program.Find<MainComp>() != null);
 

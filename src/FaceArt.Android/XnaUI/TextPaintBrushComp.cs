@@ -921,6 +921,7 @@ public class TextPaintBrushComp : DrawableGameComponent
         TransformAnimation?.Unload();
         ScaleAnimation?.Unload();
 
+        PaintBrushView.IsShowBrushSize = false;
         EraserBrush.Dispose();
         EraserBrush = null;
 
