@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Microsoft.Xna.Framework.Input;
 
 namespace Microsoft.Xna.Framework.Input.Touch
 {

@@ -75,8 +75,7 @@ namespace Plugin.InAppBilling
 	public class InAppBillingImplementation : IInAppBilling
 	{
 		// The activity the billing flow would show its sheet over (set by MainApplication).
-		// TODO: Android.App.Activity once the Android stand-in has it.
-		public static object Activity { get; set; }
+		public static Android.App.Activity Activity { get; set; }
 
 		// The purchases the store holds for this user: none. Only a test fills these, to run the code's handling of one.
 		public static readonly Dictionary<ItemType, List<InAppBillingPurchase>> Purchases = new Dictionary<ItemType, List<InAppBillingPurchase>>

@@ -76,11 +76,6 @@ namespace Android.App
 			OnCreate(savedInstanceState);
 		}
 
-		internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
-		{
-			OnActivityResult(requestCode, resultCode, data);
-		}
-
 		#region UI thread
 		public void RunOnUiThread(Action action)
 		{

@@ -163,11 +163,6 @@ namespace Android.Views
 		{
 		}
 
-		internal IReadOnlyList<View> Children
-		{
-			get { return children; }
-		}
-
 		public void AddView(View child)
 		{
 			children.Add(child);
@@ -198,7 +193,6 @@ namespace Android.Views
 		public class LayoutParams : Java.Lang.Object
 		{
 			public const int MatchParent = -1;
-			public const int WrapContent = -2;
 
 			public LayoutParams(int width, int height)
 			{

@@ -230,11 +230,6 @@ namespace Android.Widget
 			FirstVisiblePosition = position;
 		}
 
-		internal void PerformItemClick(int position)
-		{
-			ItemClick?.Invoke(this, new ItemClickEventArgs(this, position));
-		}
-
 		public sealed class ItemClickEventArgs : EventArgs
 		{
 			internal ItemClickEventArgs(AdapterView parent, int position)
