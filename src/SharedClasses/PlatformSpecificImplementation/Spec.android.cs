@@ -1708,7 +1708,8 @@ namespace SharedClasses
 
         public static void SaveLastSesionStatus()
         {
-            File.WriteAllLines(Path.Combine(GetDocumentsPath, "LastSesion_V1"), LoaddedEffects.LastSesionBackupFiles.ToArray());
+            lock (LoaddedEffects.LastSesionBackupFiles)
+                File.WriteAllLines(Path.Combine(GetDocumentsPath, "LastSesion_V1"), LoaddedEffects.LastSesionBackupFiles.ToArray());
         }
 
         public static void LoadLastSesionStatus()
