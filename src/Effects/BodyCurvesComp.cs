@@ -2205,6 +2205,7 @@ namespace XnaUI
                 EffFade.CurrentTechnique.Passes[0].Apply();
                 SBatch.Draw(RT2dControl, Rectf_Location,
                             Color.White);
+                SBatch.End();
             }
             else if (IsFastRenderPinchEffectInDraw)
             {
@@ -2220,9 +2221,8 @@ namespace XnaUI
             {
                 SBatch.Draw(RT2dControl, Rectf_Location,
                             Color.White);
+                SBatch.End();
             }
-
-            SBatch.End();
 
             base.Draw(gameTime);
         }

@@ -18,7 +18,7 @@ namespace XnaUI
     {
         public int[] LstHold
         {
-            get { return new[] { 1, 2 }; }
+            get { return new[] { 1, 2, -1 }; }
         }
 
         public TouchCollection[] LstDemo

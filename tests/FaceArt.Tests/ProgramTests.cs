@@ -123,6 +123,12 @@ namespace FaceArt.Tests
 			program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnClose"));
 			program.WaitFor(() => program.Find<MainComp>() != null);
 
+			WithRestoredPurchase(() => OpenEveryTool(proTools));
+		}
+
+		// A purchase that this test makes, restored through the program's own restore on a network.
+		void WithRestoredPurchase(Action action)
+		{
 			var purchase = new InAppBillingPurchase { ProductId = "fotogenicpro", TransactionIdentifier = "test", State = PurchaseState.Purchased, TransactionDateUtc = DateTime.UtcNow };
 			InAppBillingImplementation.Purchases[ItemType.InAppPurchase].Add(purchase);
 			try
@@ -131,13 +137,49 @@ namespace FaceArt.Tests
 				program.Run(() => ((Game1)program.Game).RestoreInApp());
 				program.WaitFor(() => PlatformSpec.IsPro);
 
-				OpenEveryTool(proTools);
+				action();
 			}
 			finally
 			{
 				InAppBillingImplementation.Purchases[ItemType.InAppPurchase].Clear();
 				program.Run(() => { PlatformSpec.IsProPermanent = false; new AppNetworkCallback().OnUnavailable(); });
 			}
+		}
+
+		[Fact]
+		public void ParticleBrushPaintsOverThePhotoAndOkKeepsIt()
+		{
+			Color[] Pixels() => program.Run(() =>
+			{
+				var data = new Color[LoaddedEffects.Text2DResult.Width * LoaddedEffects.Text2DResult.Height];
+				LoaddedEffects.Text2DResult.GetData(data);
+				return data;
+			});
+			var before = Pixels();
+			WithRestoredPurchase(() =>
+			{
+				var menu = OpenToolMenu();
+				program.Run(() => menu.StartComponent(" Bokeh", true));
+				ParticleComp comp = null;
+				program.WaitFor(() => (comp = program.Find<ParticleComp>()) != null && !comp.IsComponentAnimation);
+
+				// A stroke across the photo's middle.
+				var middle = program.Run(() => comp.Rectf.Scale(PlatformSpec.Scale).Center);
+				program.Touch(Microsoft.Xna.Framework.Input.Touch.TouchLocationState.Pressed, middle - new Vector2(150, 0));
+				for (int step = -5; step <= 5; step++)
+				{
+					program.Touch(Microsoft.Xna.Framework.Input.Touch.TouchLocationState.Moved, middle + new Vector2(step * 30, 0));
+					program.Run(() => { });
+				}
+				program.Touch(Microsoft.Xna.Framework.Input.Touch.TouchLocationState.Released, middle + new Vector2(150, 0));
+				program.Tap(ProgramFixture.Field<UIButtonView>(comp, "BtnNext"));
+				program.WaitFor(() => comp.OkButton.Visible && !comp.OkButton.IsComponentAnimation);
+				program.Tap(comp.OkButton);
+				program.WaitFor(() => program.Find<MainComp>() != null, 30);
+			});
+			var after = Pixels();
+			Assert.Equal(before.Length, after.Length);
+			Assert.True(before.Zip(after).Count(p => p.First != p.Second) > before.Length / 1000, "the particles were not kept in the photo");
 		}
 
 		[Fact]

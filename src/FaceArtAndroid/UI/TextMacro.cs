@@ -12,7 +12,8 @@ namespace XnaUI
               return  new int[]
                 {
                 1 ,
-                2
+                2 ,
+                -1
                 };
             }
         }

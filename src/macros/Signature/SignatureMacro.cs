@@ -4,7 +4,7 @@ namespace XnaUI;
 
 public class SignatureMacro : IMacro
 {
-    public int[] LstHold => [1, 2];
+    public int[] LstHold => [1, 2, -1];
 
     public TouchCollection[] LstDemo => [
         new TouchCollection([]),

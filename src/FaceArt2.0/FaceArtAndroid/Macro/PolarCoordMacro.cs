@@ -6,7 +6,7 @@ namespace XnaUI
 {
     public class PolarCoordMacro : IMacro
     {
-        public int[] LstHold { get { return new int[] { 1, 2 }; } }
+        public int[] LstHold { get { return new int[] { 1, 2, -1 }; } }
         public TouchCollection[] LstDemo
         {
             get

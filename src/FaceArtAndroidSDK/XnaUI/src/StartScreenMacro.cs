@@ -9,7 +9,7 @@ namespace XnaUI
         {
             get
             {
-                return new int[] {1 , 2};
+                return new int[] {1 , 2, -1};
             }
         }
 
@@ -36,7 +36,7 @@ namespace XnaUI
         {
             get
             {
-                return new int[] {1, 2};
+                return new int[] {1, 2, -1};
             }
         }
 

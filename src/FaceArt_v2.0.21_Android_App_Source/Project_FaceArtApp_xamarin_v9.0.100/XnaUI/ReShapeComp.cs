@@ -1674,6 +1674,7 @@ namespace XnaUI
                 EffFade.Parameters["TextureTransform"].SetValue(Text2DFade);
                 EffFade.CurrentTechnique.Passes[0].Apply();
                 SBatch.Draw(RT2dControl, Rectf_Location, null, Color.White);
+                SBatch.End();
             }
             else if (IsFastRenderWarpEffectInDraw == true)
             {
@@ -1690,9 +1691,10 @@ namespace XnaUI
                 UpdateSwirlEffectInDraw();
             }
             else
+            {
                 SBatch.Draw(RT2dControl, Rectf_Location, null, Color.White);
-
-            SBatch.End();
+                SBatch.End();
+            }
 
             base.Draw(gameTime);
         }

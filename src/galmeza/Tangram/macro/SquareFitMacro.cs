@@ -6,7 +6,7 @@ namespace XnaUI
 {
     public class SquareFitMacro : IMacro
     {
-        public int[] LstHold { get => new int[] { 1, 2 }; }
+        public int[] LstHold { get => new int[] { 1, 2, -1 }; }
 
         public TouchCollection[] LstDemo =>
         [

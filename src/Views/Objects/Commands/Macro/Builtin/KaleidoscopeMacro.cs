@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 namespace XnaUI;
 public class KaleidoscopeMacro : IMacro
 {
-    public int[] LstHold => new int[] { 1, 2 };
+    public int[] LstHold => new int[] { 1, 2, -1 };
 
     public TouchCollection[] LstDemo => new TouchCollection[]{
         new TouchCollection(new TouchLocation[0])
