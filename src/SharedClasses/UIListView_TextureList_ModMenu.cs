@@ -566,7 +566,7 @@ namespace XnaUI
             return;
          }
 
-         if (index == SelectedIndex && !TAnimation.IsAnimation)
+         if (index == SelectedIndex)
          {
             Clicked?.Invoke(this, EventArgs.Empty);
             return;

@@ -109,6 +109,22 @@ namespace FaceArt.Tests
 		}
 
 		[Fact]
+		public void TappingTheWheelsCentredToolOpensIt()
+		{
+			// The menu opens on the tool chosen last: Brightness Contrast, whose centring leaves a fraction of a pixel.
+			program.Run(() =>
+			{
+				typeof(FunctionsMenuComp).GetField("SelectedGroup", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 2);
+				ProgramFixture.Field<int[]>(typeof(FunctionsMenuComp), "SelectedFunc")[2] = 8;
+			});
+			var wheel = ProgramFixture.Field<UIListView_TextureList_ModMenu>(OpenToolMenu(), "SliderMenu");
+			program.WaitFor(() => !wheel.TAnimation.IsAnimation);
+			program.Tap(program.Run(() => wheel.ItemsRectf.Center));
+			program.WaitFor(() => OpenedTool() is BrightnessContrastComp);
+			CancelTool(OpenedTool());
+		}
+
+		[Fact]
 		public void EveryToolOpensItsComponentOrThePurchaseDialog()
 		{
 			OpenEveryTool();
