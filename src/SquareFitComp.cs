@@ -923,7 +923,7 @@ namespace XnaUI
 			RenderTarget2D RT2dSub1 = XnaHelper.CreateRenderTarget(GraphicsDevice, W, H);
 
             GraphicsDevice.SetRenderTarget(RT2dSub1);
-			SBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, null, null, null);
+			SBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, null);
 
 			GraphicsDevice.Clear(Color.Transparent);
 
@@ -936,7 +936,7 @@ namespace XnaUI
 			GraphicsDevice.SetRenderTarget(null);
 			
 			GraphicsDevice.SetRenderTarget(RT2dBlur);
-			SBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, null, null, null);
+			SBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, null);
 
 			GraphicsDevice.Clear(Color.Transparent);
 

@@ -886,7 +886,7 @@ namespace XnaUI
             GraphicsDevice.SetRenderTarget(Text2DEff);
 
             GraphicsDevice.Clear(Color.White);
-            SBatch.Begin(SpriteSortMode.BackToFront, SharedClasses.PlatformSpec.BlendState);
+            SBatch.Begin(SpriteSortMode.Immediate, SharedClasses.PlatformSpec.BlendState);
 
             EffBurn.Parameters["intensity"].SetValue(iValue * .01f);
 

@@ -964,7 +964,7 @@ namespace XnaUI
 
             var TotalScale = SpriteScale * AddScale;
 
-            SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState);
+            SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState);
 
             if (!BtnBeforeAfter.IsTouchCaptured)
             {

@@ -6,6 +6,7 @@ using System.Reflection;
 using FaceArt.Shared;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
 using Plugin.InAppBilling;
 using SharedClasses;
 using SkiaSharp;
@@ -162,15 +163,54 @@ namespace FaceArt.Tests
 			}
 		}
 
+		Color[] Pixels() => program.Run(() =>
+		{
+			var data = new Color[LoaddedEffects.Text2DResult.Width * LoaddedEffects.Text2DResult.Height];
+			LoaddedEffects.Text2DResult.GetData(data);
+			return data;
+		});
+
+		static int Changed(Color[] before, Color[] after)
+		{
+			Assert.Equal(before.Length, after.Length);
+			return before.Zip(after).Count(p => p.First != p.Second);
+		}
+
+		// A finger dragged from one point to another in a few steps.
+		void Drag(Vector2 from, Vector2 to)
+		{
+			program.Touch(TouchLocationState.Pressed, from);
+			for (int step = 1; step <= 10; step++)
+			{
+				program.Touch(TouchLocationState.Moved, from + (to - from) * step / 10f);
+				program.Run(() => { });
+			}
+			program.Touch(TouchLocationState.Released, to);
+		}
+
+		[Fact]
+		public void FluidDragBendsThePhotosSideAndOkKeepsIt()
+		{
+			var before = Pixels();
+			WithRestoredPurchase(() =>
+			{
+				var menu = OpenToolMenu();
+				program.Run(() => menu.StartComponent(" Fluid", true));
+				FluidComp comp = null;
+				program.WaitFor(() => (comp = program.Find<FluidComp>()) != null && !ProgramFixture.Field<FloatAnimation>(comp, "FAnimationForFade").IsAnimation);
+
+				// The photo's left side, a third of the way down, pulled in.
+				var top = program.Run(() => comp.Rectf.Location + new Vector2(60, 330));
+				Drag(top, top + new Vector2(100, 0));
+				program.Tap(comp.OkButton);
+				program.WaitFor(() => program.Find<MainComp>() != null, 30);
+			});
+			Assert.True(Changed(before, Pixels()) > before.Length / 100, "the photo was not bent");
+		}
+
 		[Fact]
 		public void ParticleBrushPaintsOverThePhotoAndOkKeepsIt()
 		{
-			Color[] Pixels() => program.Run(() =>
-			{
-				var data = new Color[LoaddedEffects.Text2DResult.Width * LoaddedEffects.Text2DResult.Height];
-				LoaddedEffects.Text2DResult.GetData(data);
-				return data;
-			});
 			var before = Pixels();
 			WithRestoredPurchase(() =>
 			{
@@ -181,21 +221,13 @@ namespace FaceArt.Tests
 
 				// A stroke across the photo's middle.
 				var middle = program.Run(() => comp.Rectf.Scale(PlatformSpec.Scale).Center);
-				program.Touch(Microsoft.Xna.Framework.Input.Touch.TouchLocationState.Pressed, middle - new Vector2(150, 0));
-				for (int step = -5; step <= 5; step++)
-				{
-					program.Touch(Microsoft.Xna.Framework.Input.Touch.TouchLocationState.Moved, middle + new Vector2(step * 30, 0));
-					program.Run(() => { });
-				}
-				program.Touch(Microsoft.Xna.Framework.Input.Touch.TouchLocationState.Released, middle + new Vector2(150, 0));
+				Drag(middle - new Vector2(150, 0), middle + new Vector2(150, 0));
 				program.Tap(ProgramFixture.Field<UIButtonView>(comp, "BtnNext"));
 				program.WaitFor(() => comp.OkButton.Visible && !comp.OkButton.IsComponentAnimation);
 				program.Tap(comp.OkButton);
 				program.WaitFor(() => program.Find<MainComp>() != null, 30);
 			});
-			var after = Pixels();
-			Assert.Equal(before.Length, after.Length);
-			Assert.True(before.Zip(after).Count(p => p.First != p.Second) > before.Length / 1000, "the particles were not kept in the photo");
+			Assert.True(Changed(before, Pixels()) > before.Length / 1000, "the particles were not kept in the photo");
 		}
 
 		[Fact]

@@ -843,9 +843,9 @@ namespace XnaUI
 				UpdateLayout();
 			}
 			if (IsComponentAnimation)
-				SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState, null, null, null, null,MatrixComponentAnimation);
+				SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState, null, null, null, null,MatrixComponentAnimation);
 			else
-				SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState, null, null, null);
+				SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState, null, null, null);
 		 
 			if (FAnimationForFade.IsAnimation)
 			{
@@ -909,7 +909,7 @@ namespace XnaUI
 				GraphicsDevice.Clear(Color.Transparent);  
 			else
 				GraphicsDevice.Clear(Color.Transparent); 
-			SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState, SamplerState.PointClamp, null, null);
+			SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState, SamplerState.PointClamp, null, null);
 			EffFluid.Parameters["LeftControlPoint0"].SetValue(L0Pos.X / Text2DSource.Width);
 			EffFluid.Parameters["LeftControlPoint1"].SetValue(L1Pos.X / Text2DSource.Width);
 			EffFluid.Parameters["LeftControlPoint2"].SetValue(L2Pos.X / Text2DSource.Width);
