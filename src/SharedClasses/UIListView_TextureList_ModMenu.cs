@@ -80,7 +80,6 @@ namespace XnaUI
 
       float LstTitlesCountCenter;
 
-      Vector2 _Padding;
       float Endf;
       float TextScale;
       bool _IsDontTouch;
@@ -225,7 +224,6 @@ namespace XnaUI
 
          ItemsRectfSizeOrigin = new Vector2(ItemsRectf.Width / 2, ItemsRectf.Height / 2);
          LstTitlesCountCenter = (LstTitles.Length - 1) / 2f;
-         _Padding = new Vector2(-Padding.Left, 0);
          if (SliderTransformMode == SliderTransformModes.Zero)
          {
             MinTransformX = ItemLeftMargin;
@@ -305,74 +303,6 @@ namespace XnaUI
          if (textureMap != null)
             textureMap.Unload();
          return lstTextures;
-      }
-
-      public void ReSize(Rectanglef rect)
-      {
-         float lastValue = CalcCenterSliderValue(true);
-
-         rect = rect.Scale(PlatformSpec.Scale);
-
-         bool isRectChanged = rect.X != Rectf.X || rect.Y != Rectf.Y || rect.Width != Rectf.Width || rect.Height != Rectf.Height;
-         bool isSizeChanged = rect.Width != Rectf.Width || rect.Height != Rectf.Height;
-         if (isRectChanged)
-         {
-            Rectf = rect;
-            ItemsRectf = new Rectanglef(Padding.Left + Rectf.X, Padding.Top + Rectf.Y, Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
-            _Padding = new Vector2(-Padding.Left, 0);
-
-            RT2dControlLocation = Rectf.Location;
-            RT2dItemsLocation = Rectf.Location + new Vector2(Padding.Left, Padding.Top);
-         }
-         if (isSizeChanged)
-         {
-            RT2dControl.Dispose();
-            RT2dControl = null;
-            RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)(Rectf.Width), (int)(Rectf.Height));
-
-            RT2dItems.Dispose();
-            RT2dItems = null;
-            RT2dItems = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)(Rectf.Width - (Padding.Left + Padding.Right)), (int)(Rectf.Height - (Padding.Top + Padding.Bottom)));
-
-            ItemsRectfSizeOrigin = new Vector2(ItemsRectf.Width / 2, ItemsRectf.Height / 2);
-            Endf = ItemsRectf.Width / ItemSizeWidth_ItemLeftMargin;
-
-            if (SliderTransformMode == SliderTransformModes.Zero)
-            {
-               MinTransformX = ItemLeftMargin;
-
-               MaxTransformX = -((LstTitles.Length * ItemSize.Width) + LstTitles.Length * ItemLeftMargin) + ItemsRectf.Width;
-               if (MaxTransformX > MinTransformX) MaxTransformX = MinTransformX;
-            }
-            else
-            {
-               MinTransformX = ItemsRectf.Width / 2 - ItemSizeOrigin.X;
-
-               float maxTransX = (LstTitles.Length * ItemSize.Width) + LstTitles.Length * ItemLeftMargin;
-               maxTransX -= ItemLeftMargin;
-               MaxTransformX = -maxTransX + ItemsRectf.Width / 2 + ItemSizeOrigin.X;
-
-               if (SliderSelectMode == SliderSelectModes.Near)
-                  SelectNearValue();
-               else
-                  SelectValue(lastValue, false);
-            }
-
-            GraphicsDevice.SetRenderTarget(RT2dControl);
-            DrawBg();
-
-            GraphicsDevice.SetRenderTarget(null);
-
-            GraphicsDevice.SetRenderTarget(RT2dItemBg);
-            DrawItemBg();
-
-            GraphicsDevice.SetRenderTarget(null);
-
-            GraphicsDevice.SetRenderTarget(RT2dItems);
-            DrawListItems();
-
-            GraphicsDevice.SetRenderTarget(null);
-         }
       }
 
       public Rectanglef GetRectf()
@@ -786,44 +716,6 @@ namespace XnaUI
 
          float from = PlatformSpec.RealResolution.Height;
          float to = 0;
-
-         LoadingAnimation.Init(from, to, Quadratic.EaseOut, MaxDuralation);
-      }
-      public void StartUnLoadAnimation(bool isUnload = false)
-      {
-         IsUnload = isUnload;
-
-         IsEnabled = false;
-         Enabled = true;
-         Visible = true;
-
-         float from = 0;
-         float to = PlatformSpec.RealResolution.Height;
-
-         LoadingAnimation.Init(from, to, Quadratic.EaseOut, MaxDuralation);
-      }
-
-      public void StartLoadAnimation(float MaxDuralation)
-      {
-         IsEnabled = true;
-         Enabled = true;
-         Visible = true;
-
-         float from = -Rectf.Height;
-         float to = 0;
-
-         LoadingAnimation.Init(from, to, Quadratic.EaseOut, MaxDuralation);
-      }
-      public void StartUnLoadAnimation(float MaxDuralation, bool isUnload = false)
-      {
-         IsUnload = isUnload;
-
-         IsEnabled = false;
-         Enabled = true;
-         Visible = true;
-
-         float from = 0;
-         float to = -Rectf.Height;
 
          LoadingAnimation.Init(from, to, Quadratic.EaseOut, MaxDuralation);
       }

@@ -74,7 +74,6 @@ namespace XnaUI
         Vector2 ItemSizeV;
         Vector2 ItemSizeOrigin;
         Vector2 Rectf_Location;
-        Vector2 RT2dItemsLocation;
         int MouseOverSelectedIndex = -1;
         public TextAlignments VerticalTextAlignments = TextAlignments.Center;
 
@@ -128,10 +127,6 @@ namespace XnaUI
         {
             base.Initialize();
         }
-        public Rectanglef GetRectf()
-        {
-            return new Rectanglef(this.Rectf.X / PlatformSpec.Scale, this.Rectf.Y / PlatformSpec.Scale, this.Rectf.Width / PlatformSpec.Scale, this.Rectf.Height / PlatformSpec.Scale);
-        }
         protected override void LoadContent()
         {
             SBatch = (SpriteBatch)this.Game.Services.GetService(typeof(SpriteBatch));
@@ -151,7 +146,6 @@ namespace XnaUI
             this.ItemSizeV = new Vector2(ItemSize.Width, ItemSize.Height);
             this.ItemSizeOrigin = new Vector2(ItemSize.Width / 2, ItemSize.Height / 2);
             Rectf_Location = Rectf.Location;
-            RT2dItemsLocation = Rectf.Location + new Vector2(Padding.Left, Padding.Top);
             ItemsRectf_Location = ItemsRectf.Location;
 
             var FullTextSize = LoaddedEffects.Font9.MeasureString(FullText);
@@ -180,60 +174,6 @@ namespace XnaUI
             GraphicsDevice.SetRenderTarget(null);
 
             base.LoadContent();
-        }
-        public void ReSize(Rectanglef rectf)
-        {
-            Rectf = rectf.Scale(PlatformSpec.Scale);
-            ItemsRectf = new Rectanglef(Padding.Left + Rectf.X, Padding.Top + Rectf.Y, Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
-
-            RT2dControl.Dispose();
-            RT2dControl = null;
-            RT2dControl = XnaHelper.CreateRenderTarget(base.GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height, RenderTargetUsage.DiscardContents);
-
-            RT2dItems.Dispose();
-            RT2dItems = null;
-            RT2dItems = XnaHelper.CreateRenderTarget(base.GraphicsDevice, (int)ItemsRectf.Width, (int)ItemsRectf.Height, RenderTargetUsage.DiscardContents);
-
-            RT2dItemsBg.Dispose();
-            RT2dItemsBg = null;
-            RT2dItemsBg = XnaHelper.CreateRenderTarget(base.GraphicsDevice, RT2dItems.Width, RT2dItems.Height, RenderTargetUsage.DiscardContents);
-
-            RT2dSelectedItemBg.Dispose();
-            RT2dSelectedItemBg = null;
-            RT2dSelectedItemBg = XnaHelper.CreateRenderTarget(base.GraphicsDevice, (int)ItemSize.Width, (int)ItemSize.Height, RenderTargetUsage.DiscardContents);
-
-            RT2dItemBg.Dispose();
-            RT2dItemBg = null;
-            RT2dItemBg = XnaHelper.CreateRenderTarget(base.GraphicsDevice, (int)ItemSize.Width, (int)ItemSize.Height, RenderTargetUsage.DiscardContents);
-
-            CalcFrames();
-            this.ItemSizeV = new Vector2(ItemSize.Width, ItemSize.Height);
-            this.ItemSizeOrigin = new Vector2(ItemSize.Width / 2, ItemSize.Height / 2);
-            Rectf_Location = Rectf.Location;
-            RT2dItemsLocation = Rectf.Location + new Vector2(Padding.Left, Padding.Top);
-            ItemsRectf_Location = ItemsRectf.Location;
-
-            var FullTextSize = LoaddedEffects.Font9.MeasureString(FullText);
-            TextScale = ItemSize.Width / FullTextSize.X;
-            Font = LoaddedEffects.GetFont(FullTextSize.Y * TextScale);
-            FullTextSize = Font.MeasureString(FullText);
-            TextScale = ItemSize.Width / FullTextSize.X;
-
-            GraphicsDevice.SetRenderTarget(RT2dControl);
-            DrawBg();
-            GraphicsDevice.SetRenderTarget(null);
-
-            DrawItemsBg();
-            GraphicsDevice.SetRenderTarget(null);
-
-            DrawItemBg();
-
-            GraphicsDevice.SetRenderTarget(RT2dItems);
-            DrawItems();
-            GraphicsDevice.SetRenderTarget(null);
-
-            DrawSelectedItemBg();
-            GraphicsDevice.SetRenderTarget(null);
         }
 
         public void SetMatrixAnimation(AnimationFunction sAnimFunc, AnimationFunction tAnimFunc, float sFrom, float sTo, Vector2 tFrom, Vector2 tTo, float duralation, float delay, bool isHide = false, bool isDispose = false)

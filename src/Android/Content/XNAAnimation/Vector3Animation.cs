@@ -49,33 +49,6 @@ namespace XNAAnimation {
 			Elapsed = 0;
 			IsAnimation = true;
 		}
-
-		public void Init(
-			Vector3 from,
-			Vector3 to,
-			Vector3 min,
-			Vector3 max,
-			AnimationFunction animationFunction,
-			float maxDuralation,
-			bool autoReverse = false,
-			bool forever = false,
-			float delay = 0f) {
-			AnimationFunc = animationFunction;
-			From = from;
-			To = to;
-			var maxDistance = Math.Abs(Vector3.Distance(max, min));
-			var distance = Math.Abs(Vector3.Distance(from, to));
-			Duralation = distance / maxDistance * maxDuralation;
-			Difference = CalculateDifference(To, From);
-			AutoReverse = autoReverse;
-			Forever = forever;
-			if (delay > 0) {
-				Delay = delay;
-				IsDelay = true;
-			}
-			Elapsed = 0;
-			IsAnimation = true;
-		}
 		public void ReInit() {
 			Elapsed = 0;
 			IsAnimation = true;
@@ -98,10 +71,6 @@ namespace XNAAnimation {
 
 		public void Stop() {
 			IsAnimation = false;
-		}
-
-		public Vector3 Update(GameTime gameTime) {
-			return Update((float)gameTime.ElapsedGameTime.TotalSeconds);
 		}
 
 		public Vector3 Update(float elapsed) {

@@ -223,12 +223,6 @@ namespace XnaUI
 		#endregion
 
 		#region Functions
-		public Rectanglef GetRectf()
-		{
-			return new Rectanglef(Rectf.X / PlatformSpec.Scale, Rectf.Y / PlatformSpec.Scale
-								  , Rectf.Width / PlatformSpec.Scale, Rectf.Height / PlatformSpec.Scale);
-		}
-
 		float ValueToTransformX(float value)
 		{
 			var MaxMin = Max - Min;
