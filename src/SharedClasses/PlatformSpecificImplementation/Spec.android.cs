@@ -1722,7 +1722,9 @@ namespace SharedClasses
                 if (!IsAppFirstTimeInstall)
                     IsRated = true;
             }
-            var readLines = File.ReadAllLines(path);
+            string[] readLines;
+            lock (LoaddedEffects.LastSesionBackupFiles)
+                readLines = File.ReadAllLines(path);
             LoaddedEffects.LastSesionBackupFiles.Clear();
             foreach (var line in readLines)
                 LoaddedEffects.LastSesionBackupFiles.Add(line);
