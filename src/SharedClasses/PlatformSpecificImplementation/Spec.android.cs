@@ -1715,6 +1715,8 @@ namespace SharedClasses
         public static void LoadLastSesionStatus()
         {
             var path = Path.Combine(GetDocumentsPath, "LastSesion_V1");
+            lock (LoaddedEffects.LastSesionBackupFiles)
+            {
             if (!File.Exists(path))
             {
                 using (File.Create(path)) { }
@@ -1722,13 +1724,12 @@ namespace SharedClasses
                 if (!IsAppFirstTimeInstall)
                     IsRated = true;
             }
-            string[] readLines;
-            lock (LoaddedEffects.LastSesionBackupFiles)
-                readLines = File.ReadAllLines(path);
+            var readLines = File.ReadAllLines(path);
             LoaddedEffects.LastSesionBackupFiles.Clear();
             foreach (var line in readLines)
                 LoaddedEffects.LastSesionBackupFiles.Add(line);
             LoaddedEffects.LastSesionIndex = LoaddedEffects.LastSesionBackupFiles.Count - 1;
+            }
         }
 
         /// <summary>
