@@ -1717,18 +1717,18 @@ namespace SharedClasses
             var path = Path.Combine(GetDocumentsPath, "LastSesion_V1");
             lock (LoaddedEffects.LastSesionBackupFiles)
             {
-            if (!File.Exists(path))
-            {
-                using (File.Create(path)) { }
+                if (!File.Exists(path))
+                {
+                    using (File.Create(path)) { }
 
-                if (!IsAppFirstTimeInstall)
-                    IsRated = true;
-            }
-            var readLines = File.ReadAllLines(path);
-            LoaddedEffects.LastSesionBackupFiles.Clear();
-            foreach (var line in readLines)
-                LoaddedEffects.LastSesionBackupFiles.Add(line);
-            LoaddedEffects.LastSesionIndex = LoaddedEffects.LastSesionBackupFiles.Count - 1;
+                    if (!IsAppFirstTimeInstall)
+                        IsRated = true;
+                }
+                var readLines = File.ReadAllLines(path);
+                LoaddedEffects.LastSesionBackupFiles.Clear();
+                foreach (var line in readLines)
+                    LoaddedEffects.LastSesionBackupFiles.Add(line);
+                LoaddedEffects.LastSesionIndex = LoaddedEffects.LastSesionBackupFiles.Count - 1;
             }
         }
 
