@@ -19,6 +19,8 @@ namespace Android.App
 			var manifest = activityType.GetCustomAttribute<ActivityAttribute>();
 			Context.ManifestLabel = manifest.Label;
 			Context.ManifestPackageName = manifest.Name.Substring(0, manifest.Name.LastIndexOf('.'));
+			// The app's own files folder, which Android makes at install (the session backups live there).
+			Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 
 			var applicationType = types.FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
 			if (applicationType != null)

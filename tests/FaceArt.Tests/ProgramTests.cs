@@ -176,6 +176,39 @@ namespace FaceArt.Tests
 			return before.Zip(after).Count(p => p.First != p.Second);
 		}
 
+		// The mean difference of two pictures' channels, 0 to 255: a JPEG step of the session keeps it near 0.
+		static double Distance(Color[] a, Color[] b) =>
+			a.Zip(b).Average(p => (Math.Abs(p.First.R - p.Second.R) + Math.Abs(p.First.G - p.Second.G) + Math.Abs(p.First.B - p.Second.B)) / 3.0);
+
+		[Fact]
+		public void BackUndoesToTheSharedPhotoAndNextRedoesTheEdit()
+		{
+			var menu = OpenToolMenu();
+			program.Run(() => menu.StartComponent(" Vignette", false));
+			VignetteComp comp = null;
+			program.WaitFor(() => (comp = program.Find<VignetteComp>()) != null);
+			program.Tap(comp.OkButton);
+			program.WaitFor(() => program.Find<MainComp>() != null, 30);
+			var edited = Pixels();
+			var shared = program.Run(() =>
+			{
+				var data = new Color[LoaddedEffects.Text2DOrj.Width * LoaddedEffects.Text2DOrj.Height];
+				LoaddedEffects.Text2DOrj.GetData(data);
+				return data;
+			});
+			Assert.True(Distance(shared, edited) > 5, "the vignette did not change the photo");
+
+			// The session's first step is the photo shared to the app, its last the edit.
+			var mainComp = program.Find<MainComp>();
+			foreach (var (name, expected) in new[] { ("BtnBack", shared), ("BtnNext", edited) })
+			{
+				var button = ProgramFixture.Field<UIButtonView>(mainComp, name);
+				while (program.Run(() => button.Visible))
+					program.Tap(button);
+				Assert.True(Distance(expected, Pixels()) < 2, name + " did not reach the session's end");
+			}
+		}
+
 		// A finger dragged from one point to another in a few steps.
 		void Drag(Vector2 from, Vector2 to)
 		{

@@ -1763,12 +1763,13 @@ namespace SharedClasses
 
         public async static void StartNewBackup(Bitmap bitmap)
         {
+            LoaddedEffects.LastSesionBackupFiles.Clear();
+            LoaddedEffects.LastSesionIndex = 0;
+            var fileName = "LastSesion_" + LoaddedEffects.LastSesionIndex + ".jpg";
+            LoaddedEffects.LastSesionBackupFiles.Add(fileName);
+            SaveLastSesionStatus();
             await Task.Run(async () =>
             {
-                LoaddedEffects.LastSesionBackupFiles.Clear();
-                LoaddedEffects.LastSesionIndex = 0;
-                var fileName = "LastSesion_" + LoaddedEffects.LastSesionIndex + ".jpg";
-                LoaddedEffects.LastSesionBackupFiles.Add(fileName);
                 var path = Path.Combine(GetDocumentsPath, "LastSesion_0.jpg");
                 using (var stream = new FileStream(path, FileMode.Create))
                 {
