@@ -253,7 +253,7 @@ namespace FaceArt.Tests
 				program.WaitFor(() => (comp = program.Find<ParticleComp>()) != null && !comp.IsComponentAnimation);
 
 				// A stroke across the photo's middle.
-				var middle = program.Run(() => comp.Rectf.Scale(PlatformSpec.Scale).Center);
+				var middle = program.Run(() => ProgramFixture.Field<UIImageParticleMaskView>(comp, "ImageParticleMaskView").Rectf.Center);
 				Drag(middle - new Vector2(150, 0), middle + new Vector2(150, 0));
 				program.Tap(ProgramFixture.Field<UIButtonView>(comp, "BtnNext"));
 				program.WaitFor(() => comp.OkButton.Visible && !comp.OkButton.IsComponentAnimation);
@@ -261,6 +261,41 @@ namespace FaceArt.Tests
 				program.WaitFor(() => program.Find<MainComp>() != null, 30);
 			});
 			Assert.True(Changed(before, Pixels()) > before.Length / 1000, "the particles were not kept in the photo");
+		}
+
+		// Opens a Pro tool on a restored purchase, lets it settle and taps its OK.
+		void OpenProToolAndOk<T>(string name) where T : DrawableGameComponent
+		{
+			WithRestoredPurchase(() =>
+			{
+				var menu = OpenToolMenu();
+				program.Run(() => menu.StartComponent(name, true));
+				T comp = null;
+				program.WaitFor(() => (comp = program.Find<T>()) != null && !ProgramFixture.Field<bool>(comp, "IsComponentAnimation"));
+				program.Tap((UIButtonView)typeof(T).GetProperty("OkButton").GetValue(comp));
+				program.WaitFor(() => program.Find<MainComp>() != null, 30);
+			});
+		}
+
+		[Fact]
+		public void MaskKeepsThePhotoInsideItInItsOwnColours()
+		{
+			var before = Pixels();
+			OpenProToolAndOk<MaskComp>(" Mask");
+			var after = Pixels();
+			var (width, height) = program.Run(() => (LoaddedEffects.Text2DResult.Width, LoaddedEffects.Text2DResult.Height));
+			// The mask lies over the photo's middle; outside it the mask colour fills the photo.
+			int middle = height / 2 * width + width / 2;
+			Assert.True(Distance(new[] { before[middle] }, new[] { after[middle] }) < 4, "the photo inside the mask was tinted");
+			Assert.True(Changed(before, after) > before.Length / 10, "the mask colour did not fill the photo outside the mask");
+		}
+
+		[Fact]
+		public void TattooOpensOnATattooThatOkPutsOnThePhoto()
+		{
+			var before = Pixels();
+			OpenProToolAndOk<TattooComp>(" Tattoo");
+			Assert.True(Distance(before, Pixels()) > 1, "no tattoo was put on the photo");
 		}
 
 		[Fact]
@@ -320,6 +355,13 @@ namespace FaceArt.Tests
 		{
 			Assert.Equal("Dodge Burn", program.Run(() => Strings.GetString(" Dodge Burn")));
 			Assert.Equal(" ??? => NoSuchKey", program.Run(() => Strings.GetString("NoSuchKey")));
+
+			// Each tool of the menu has its name and the description its help image shows.
+			var menu = OpenToolMenu();
+			foreach (var name in Tools(menu).SelectMany(group => group.Value))
+				Assert.DoesNotContain("???", program.Run(() => Strings.GetString(name) + Strings.GetString(name + "Desc")));
+			program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnClose"));
+			program.WaitFor(() => program.Find<MainComp>() != null);
 		}
 
 		[Fact]

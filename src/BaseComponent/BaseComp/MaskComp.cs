@@ -2080,7 +2080,7 @@ namespace XnaUI
 
 
                 SBatch.Draw(Text2DSource, new Rectangle(0, 0, rt0.Width, rt0.Height),
-                  SelectedColor);
+                  Color.White);
                 SBatch.End();
             }
 
