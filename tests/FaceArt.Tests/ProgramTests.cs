@@ -335,7 +335,10 @@ namespace FaceArt.Tests
 				var menu = OpenToolMenu();
 				program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnPlay"));
 				program.WaitFor(() => program.Find<TouchMacroComp>() != null);
+				var lines = program.Find<UIStretchView>();
+				float top = program.Run(() => lines.TransformYTop);
 				program.WaitFor(() => finished, 150);
+				Assert.True(program.Run(() => lines.TransformYTop) > top, "the demo did not drag the top line down");
 				// Cancel after a demo goes back to the tool menu, whose Close goes back to the photo.
 				var tool = OpenedTool();
 				program.Run(() => ((UIButtonView)tool.GetType().GetProperty("CancelButton").GetValue(tool)).FireButtonClicked(false));

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 
 namespace XnaUI
 {
-    // Body: drags the waist inwards.
+    // Body: drags the body layer's bottom right corner inwards, which narrows the waist.
     public class BodyMacro : IMacro
     {
         public int[] LstHold
@@ -18,15 +18,15 @@ namespace XnaUI
                 return new TouchCollection[]
                 {
                     new TouchCollection(new TouchLocation[0]),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(120f, 340f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(123.8f, 340.6f), TouchLocationState.Pressed, new Vector2(120f, 340f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(127.5f, 341.2f), TouchLocationState.Moved, new Vector2(123.8f, 340.6f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(131.2f, 341.9f), TouchLocationState.Moved, new Vector2(127.5f, 341.2f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(135f, 342.5f), TouchLocationState.Moved, new Vector2(131.2f, 341.9f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(138.8f, 343.1f), TouchLocationState.Moved, new Vector2(135f, 342.5f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(142.5f, 343.8f), TouchLocationState.Moved, new Vector2(138.8f, 343.1f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(146.2f, 344.4f), TouchLocationState.Moved, new Vector2(142.5f, 343.8f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(150f, 345f), TouchLocationState.Moved, new Vector2(146.2f, 344.4f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(201.5f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(197.8f, 246.5f), TouchLocationState.Pressed, new Vector2(201.5f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(194f, 246.5f), TouchLocationState.Moved, new Vector2(197.8f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(190.2f, 246.5f), TouchLocationState.Moved, new Vector2(194f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(186.5f, 246.5f), TouchLocationState.Moved, new Vector2(190.2f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(182.8f, 246.5f), TouchLocationState.Moved, new Vector2(186.5f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(179f, 246.5f), TouchLocationState.Moved, new Vector2(182.8f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(175.2f, 246.5f), TouchLocationState.Moved, new Vector2(179f, 246.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(171.5f, 246.5f), TouchLocationState.Moved, new Vector2(175.2f, 246.5f)) }),
                     new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(150f, 345f), TouchLocationState.Moved, new Vector2(150f, 345f)) })
                 };
             }

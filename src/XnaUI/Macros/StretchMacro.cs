@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 
 namespace XnaUI
 {
-    // Stretch: drags the photo down to stretch it.
+    // Stretch: drags the top line of the part to stretch down.
     public class StretchMacro : IMacro
     {
         public int[] LstHold
@@ -18,16 +18,16 @@ namespace XnaUI
                 return new TouchCollection[]
                 {
                     new TouchCollection(new TouchLocation[0]),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(160f, 190f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 202.5f), TouchLocationState.Pressed, new Vector2(160f, 190f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 215f), TouchLocationState.Moved, new Vector2(160f, 202.5f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 227.5f), TouchLocationState.Moved, new Vector2(160f, 215f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 240f), TouchLocationState.Moved, new Vector2(160f, 227.5f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 252.5f), TouchLocationState.Moved, new Vector2(160f, 240f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 265f), TouchLocationState.Moved, new Vector2(160f, 252.5f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 277.5f), TouchLocationState.Moved, new Vector2(160f, 265f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 290f), TouchLocationState.Moved, new Vector2(160f, 277.5f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(160f, 290f), TouchLocationState.Moved, new Vector2(160f, 290f)) })
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(160f, 167.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 180f), TouchLocationState.Pressed, new Vector2(160f, 167.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 192.5f), TouchLocationState.Moved, new Vector2(160f, 180f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 205f), TouchLocationState.Moved, new Vector2(160f, 192.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 217.5f), TouchLocationState.Moved, new Vector2(160f, 205f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 230f), TouchLocationState.Moved, new Vector2(160f, 217.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 242.5f), TouchLocationState.Moved, new Vector2(160f, 230f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 255f), TouchLocationState.Moved, new Vector2(160f, 242.5f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(160f, 267.5f), TouchLocationState.Moved, new Vector2(160f, 255f)) }),
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(160f, 267.5f), TouchLocationState.Moved, new Vector2(160f, 267.5f)) })
                 };
             }
         }
