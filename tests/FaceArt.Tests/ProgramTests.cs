@@ -186,7 +186,7 @@ namespace FaceArt.Tests
 			var menu = OpenToolMenu();
 			program.Run(() => menu.StartComponent(" Vignette", false));
 			VignetteComp comp = null;
-			program.WaitFor(() => (comp = program.Find<VignetteComp>()) != null);
+			program.WaitFor(() => (comp = program.Find<VignetteComp>()) != null && !comp.OkButton.IsComponentAnimation);
 			program.Tap(comp.OkButton);
 			program.WaitFor(() => program.Find<MainComp>() != null, 30);
 			var edited = Pixels();
@@ -230,7 +230,8 @@ namespace FaceArt.Tests
 				var menu = OpenToolMenu();
 				program.Run(() => menu.StartComponent(" Fluid", true));
 				FluidComp comp = null;
-				program.WaitFor(() => (comp = program.Find<FluidComp>()) != null && !ProgramFixture.Field<FloatAnimation>(comp, "FAnimationForFade").IsAnimation);
+				program.WaitFor(() => (comp = program.Find<FluidComp>()) != null && !ProgramFixture.Field<FloatAnimation>(comp, "FAnimationForFade").IsAnimation
+					&& !comp.OkButton.IsComponentAnimation);
 
 				// The photo's left side, a third of the way down, pulled in.
 				var top = program.Run(() => comp.Rectf.Location + new Vector2(60, 330));
@@ -255,7 +256,9 @@ namespace FaceArt.Tests
 				// A stroke across the photo's middle.
 				var middle = program.Run(() => ProgramFixture.Field<UIImageParticleMaskView>(comp, "ImageParticleMaskView").Rectf.Center);
 				Drag(middle - new Vector2(150, 0), middle + new Vector2(150, 0));
-				program.Tap(ProgramFixture.Field<UIButtonView>(comp, "BtnNext"));
+				var next = ProgramFixture.Field<UIButtonView>(comp, "BtnNext");
+				program.WaitFor(() => !next.IsComponentAnimation);
+				program.Tap(next);
 				program.WaitFor(() => comp.OkButton.Visible && !comp.OkButton.IsComponentAnimation);
 				program.Tap(comp.OkButton);
 				program.WaitFor(() => program.Find<MainComp>() != null, 30);
@@ -272,7 +275,9 @@ namespace FaceArt.Tests
 				program.Run(() => menu.StartComponent(name, true));
 				T comp = null;
 				program.WaitFor(() => (comp = program.Find<T>()) != null && !ProgramFixture.Field<bool>(comp, "IsComponentAnimation"));
-				program.Tap((UIButtonView)typeof(T).GetProperty("OkButton").GetValue(comp));
+				var ok = (UIButtonView)typeof(T).GetProperty("OkButton").GetValue(comp);
+				program.WaitFor(() => !ok.IsComponentAnimation);
+				program.Tap(ok);
 				program.WaitFor(() => program.Find<MainComp>() != null, 30);
 			});
 		}
@@ -316,6 +321,69 @@ namespace FaceArt.Tests
 			program.WaitFor(() => program.Find<ShareResultComp>() != null, 30);
 			program.Tap(ProgramFixture.Field<UIButtonView>(program.Find<ShareResultComp>(), "BtnHome"));
 			program.WaitFor(() => program.Find<MainComp>() != null, 30);
+		}
+
+		[Fact]
+		public void ShareSendsTheSavedPhoto()
+		{
+			var folder = Path.Combine(program.Home, "Pictures", "Fotogenic");
+			int before = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.jpg").Length : 0;
+			program.Tap(ProgramFixture.Field<UIButtonView>(program.Find<MainComp>(), "BtnSaveMenu"));
+			program.WaitFor(() => program.Find<ShareResultComp>() != null && Directory.GetFiles(folder, "*.jpg").Length > before, 30);
+			var shareResult = program.Find<ShareResultComp>();
+			var share = ProgramFixture.Field<UIButtonView>(shareResult, "BtnShare");
+			program.WaitFor(() => !share.IsComponentAnimation);
+
+			// The host prints the intents it is handed: here no other app takes them.
+			var printed = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut(printed);
+			try
+			{
+				program.Tap(share);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			var sent = System.Text.RegularExpressions.Regex.Match(printed.ToString(), @"action\.SEND\b.*?extra\.STREAM: (\S+)", System.Text.RegularExpressions.RegexOptions.Singleline);
+			Assert.True(sent.Success, "no photo was sent: " + printed);
+			var saved = Directory.GetFiles(folder, "*.jpg").OrderBy(File.GetLastWriteTimeUtc).Last();
+			using var stream = Android.App.Application.Context.ContentResolver.OpenInputStream(Android.Net.Uri.Parse(sent.Groups[1].Value));
+			using var sentBytes = new MemoryStream();
+			stream.CopyTo(sentBytes);
+			Assert.Equal(File.ReadAllBytes(saved), sentBytes.ToArray());
+
+			program.Tap(ProgramFixture.Field<UIButtonView>(shareResult, "BtnHome"));
+			program.WaitFor(() => program.Find<MainComp>() != null, 30);
+		}
+
+		[Fact]
+		public void PhotoLibraryOpensThePickedPhotoAtItsSize()
+		{
+			// A landscape photo, then the fixture's own again, so that the other tests find it open.
+			var landscape = Path.Combine(program.Home, "landscape.jpg");
+			using (var picture = new SKBitmap(480, 360))
+			using (var file = File.Create(landscape))
+			{
+				picture.Erase(SKColors.Teal);
+				picture.Encode(file, SKEncodedImageFormat.Jpeg, 90);
+			}
+			foreach (var photo in new[] { landscape, ProgramFixture.Photo })
+			{
+				program.Tap(ProgramFixture.Field<UIButtonView>(program.Find<MainComp>(), "BtnMainMenu"));
+				MainMenuComp mainMenu = null;
+				program.WaitFor(() => (mainMenu = program.Find<MainMenuComp>()) != null);
+				var library = ProgramFixture.Field<UIButtonView>(mainMenu, "BtnLibrary");
+				program.WaitFor(() => !library.IsComponentAnimation);
+				program.Tap(library);
+				program.WaitFor(() => program.IsAsking);
+				program.Type(photo);
+				program.WaitFor(() => program.Find<MainComp>() != null, 30);
+
+				using var bitmap = SKBitmap.Decode(photo);
+				Assert.Equal((bitmap.Width, bitmap.Height), program.Run(() => (LoaddedEffects.Text2DResult.Width, LoaddedEffects.Text2DResult.Height)));
+			}
 		}
 
 		[Fact]
