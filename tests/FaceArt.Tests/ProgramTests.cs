@@ -221,23 +221,34 @@ namespace FaceArt.Tests
 			program.Touch(TouchLocationState.Released, to);
 		}
 
+		// Opens a Pro tool on a restored purchase, lets it come in, does in it what the test does and taps its OK.
+		void UseProTool<T>(string name, Action<T> use = null) where T : DrawableGameComponent
+		{
+			WithRestoredPurchase(() =>
+			{
+				var menu = OpenToolMenu();
+				program.Run(() => menu.StartComponent(name, true));
+				T comp = null;
+				UIButtonView ok = null;
+				program.WaitFor(() => (comp = program.Find<T>()) != null && !ProgramFixture.Field<bool>(comp, "IsComponentAnimation")
+					&& !(ok = (UIButtonView)typeof(T).GetProperty("OkButton").GetValue(comp)).IsComponentAnimation);
+				use?.Invoke(comp);
+				program.WaitFor(() => ok.Visible && !ok.IsComponentAnimation);
+				program.Tap(ok);
+				program.WaitFor(() => program.Find<MainComp>() != null, 30);
+			});
+		}
+
 		[Fact]
 		public void FluidDragBendsThePhotosSideAndOkKeepsIt()
 		{
 			var before = Pixels();
-			WithRestoredPurchase(() =>
+			UseProTool<FluidComp>(" Fluid", comp =>
 			{
-				var menu = OpenToolMenu();
-				program.Run(() => menu.StartComponent(" Fluid", true));
-				FluidComp comp = null;
-				program.WaitFor(() => (comp = program.Find<FluidComp>()) != null && !ProgramFixture.Field<FloatAnimation>(comp, "FAnimationForFade").IsAnimation
-					&& !comp.OkButton.IsComponentAnimation);
-
+				program.WaitFor(() => !ProgramFixture.Field<FloatAnimation>(comp, "FAnimationForFade").IsAnimation);
 				// The photo's left side, a third of the way down, pulled in.
 				var top = program.Run(() => comp.Rectf.Location + new Vector2(60, 330));
 				Drag(top, top + new Vector2(100, 0));
-				program.Tap(comp.OkButton);
-				program.WaitFor(() => program.Find<MainComp>() != null, 30);
 			});
 			Assert.True(Changed(before, Pixels()) > before.Length / 100, "the photo was not bent");
 		}
@@ -246,47 +257,23 @@ namespace FaceArt.Tests
 		public void ParticleBrushPaintsOverThePhotoAndOkKeepsIt()
 		{
 			var before = Pixels();
-			WithRestoredPurchase(() =>
+			UseProTool<ParticleComp>(" Bokeh", comp =>
 			{
-				var menu = OpenToolMenu();
-				program.Run(() => menu.StartComponent(" Bokeh", true));
-				ParticleComp comp = null;
-				program.WaitFor(() => (comp = program.Find<ParticleComp>()) != null && !comp.IsComponentAnimation);
-
 				// A stroke across the photo's middle.
 				var middle = program.Run(() => ProgramFixture.Field<UIImageParticleMaskView>(comp, "ImageParticleMaskView").Rectf.Center);
 				Drag(middle - new Vector2(150, 0), middle + new Vector2(150, 0));
 				var next = ProgramFixture.Field<UIButtonView>(comp, "BtnNext");
 				program.WaitFor(() => !next.IsComponentAnimation);
 				program.Tap(next);
-				program.WaitFor(() => comp.OkButton.Visible && !comp.OkButton.IsComponentAnimation);
-				program.Tap(comp.OkButton);
-				program.WaitFor(() => program.Find<MainComp>() != null, 30);
 			});
 			Assert.True(Changed(before, Pixels()) > before.Length / 1000, "the particles were not kept in the photo");
-		}
-
-		// Opens a Pro tool on a restored purchase, lets it settle and taps its OK.
-		void OpenProToolAndOk<T>(string name) where T : DrawableGameComponent
-		{
-			WithRestoredPurchase(() =>
-			{
-				var menu = OpenToolMenu();
-				program.Run(() => menu.StartComponent(name, true));
-				T comp = null;
-				program.WaitFor(() => (comp = program.Find<T>()) != null && !ProgramFixture.Field<bool>(comp, "IsComponentAnimation"));
-				var ok = (UIButtonView)typeof(T).GetProperty("OkButton").GetValue(comp);
-				program.WaitFor(() => !ok.IsComponentAnimation);
-				program.Tap(ok);
-				program.WaitFor(() => program.Find<MainComp>() != null, 30);
-			});
 		}
 
 		[Fact]
 		public void MaskKeepsThePhotoInsideItInItsOwnColours()
 		{
 			var before = Pixels();
-			OpenProToolAndOk<MaskComp>(" Mask");
+			UseProTool<MaskComp>(" Mask");
 			var after = Pixels();
 			var (width, height) = program.Run(() => (LoaddedEffects.Text2DResult.Width, LoaddedEffects.Text2DResult.Height));
 			// The mask lies over the photo's middle; outside it the mask colour fills the photo.
@@ -299,7 +286,7 @@ namespace FaceArt.Tests
 		public void TattooOpensOnATattooThatOkPutsOnThePhoto()
 		{
 			var before = Pixels();
-			OpenProToolAndOk<TattooComp>(" Tattoo");
+			UseProTool<TattooComp>(" Tattoo");
 			Assert.True(Distance(before, Pixels()) > 1, "no tattoo was put on the photo");
 		}
 
