@@ -40,6 +40,8 @@ namespace Android.App
 			{
 				intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
 			}
+			// The app's files are read from its own folder (the assets root), wherever it was started from.
+			Directory.SetCurrentDirectory(AppContext.BaseDirectory);
 
 			var activity = (Activity)Activator.CreateInstance(activityType);
 			activity.Intent = intent;

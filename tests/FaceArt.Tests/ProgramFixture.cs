@@ -29,6 +29,8 @@ namespace FaceArt.Tests
 			foreach (var xdg in new[] { "XDG_CONFIG_HOME", "XDG_DATA_HOME", "XDG_PICTURES_DIR" })
 				Environment.SetEnvironmentVariable(xdg, null);
 			Console.SetIn(new TypedLines(typed));
+			// Started from another folder than the program's, as the README's command starts it from the repo root.
+			Directory.SetCurrentDirectory(Home);
 			thread = new Thread(() => typeof(Game1).Assembly.EntryPoint.Invoke(null, new object[] { new[] { Photo } })) { IsBackground = true };
 			thread.Start();
 			WaitFor(() => Find<XnaUI.MainComp>() != null, 60);
