@@ -98,8 +98,17 @@ namespace FaceArt.Tests
 				Run(() => { });
 		}
 
-		public void Touch(TouchLocationState state, Vector2 position) =>
-			Run(() => addNativeTouch.Invoke(null, new object[] { Game.Window, state, position }));
+		// Waits until a frame has read the touch, as a finger's next move comes a frame later (two posted in one frame
+		// were read as one, and a press followed by a move was lost).
+		public void Touch(TouchLocationState state, Vector2 position)
+		{
+			int index = Run(() =>
+			{
+				addNativeTouch.Invoke(null, new object[] { Game.Window, state, position });
+				return LoaddedEffects.TCollectionIndex;
+			});
+			WaitFor(() => LoaddedEffects.TCollectionIndex != index);
+		}
 
 		public void Tap(XnaUI.UIButtonView button) => Tap(button.Rectf.Center);
 

@@ -391,12 +391,9 @@ namespace FaceArt.Tests
 				program.Tap(ProgramFixture.Field<UIButtonView>(menu, "BtnPlay"));
 				program.WaitFor(() => program.Find<TouchMacroComp>() != null);
 				// The demo plays on the tool's help image, not on the 1x1 placeholder that stands in for a missing file.
+				var picture = ProgramFixture.Field<Texture2D>(program.Find<StretchComp>(), "Text2DSource");
 				using (var helpImage = SKBitmap.Decode(Path.Combine(AppContext.BaseDirectory, "Content/HelpImages/HelpImage-Stretch.jpg")))
-					Assert.Equal((helpImage.Width, helpImage.Height), program.Run(() =>
-					{
-						var picture = ProgramFixture.Field<Texture2D>(program.Find<StretchComp>(), "Text2DSource");
-						return (picture.Width, picture.Height);
-					}));
+					Assert.Equal((helpImage.Width, helpImage.Height), program.Run(() => (picture.Width, picture.Height)));
 				var lines = program.Find<UIStretchView>();
 				float top = program.Run(() => lines.TransformYTop);
 				program.WaitFor(() => finished, 150);
