@@ -271,6 +271,7 @@ namespace XnaUI
             text2d_Mouse = XnaHelper.CreateText2d(@"Content/ComponentIcons/1x1.png", FrameSize, new Vector2(0f, 0f), 0f, 1f, 1f);
 
             FAnimationForFade = new FloatAnimation();
+            FAnimationForFade.Finished += FAnimationForFade_Finished;
             V4AnimationForResize = new Vector4Animation();
 
             IsUpdateLayoutInDraw = true;
@@ -550,12 +551,13 @@ namespace XnaUI
                     Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
 
                 RT2dControl.Dispose(); RT2dControl = null;
-                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height, RenderTargetUsage.DiscardContents);
+                ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
+                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height, RenderTargetUsage.DiscardContents);
 
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
                 float lastScale = SpriteScale;
-                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), Rectf);
+                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf);
 
                 foreach (Text2d t in text2dList)
                 {
