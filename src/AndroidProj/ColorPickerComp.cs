@@ -164,11 +164,11 @@ public class ColorPickerComp : DrawableGameComponent
             float th = MinimumTextHeight;
             Font = LoaddedEffects.GetFont(th);
 
-            var measure = Font.MeasureString("#FFFFFFF");
+            var measure = Font.MeasureString("#FFFFFFF/FFFFF/H : 100 ");
             float sc = th / measure.Y;
-            w = measure.X * sc;
+            w = measure.X * sc / PlatformSpec.Scale;
 
-            TextHeight = th * PlatformSpec.Scale;
+            TextHeight = th;
             TextScale = TextHeight / measure.Y;
             TextWidth = measure.X * TextScale;
 
