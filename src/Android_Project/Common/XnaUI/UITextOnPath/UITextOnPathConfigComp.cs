@@ -162,7 +162,7 @@ namespace XnaUI
             y1 += margin + okbutton_rect_tmp.Height + margin;
             float retHeigth = y1 - y;
             return new SharedClasses.Rectanglef(Rectf.X,
-                Rectf.Y - ((Rectf.Height - retHeigth) / 2), Rectf.Width, retHeigth);
+                Rectf.Y + ((Rectf.Height - retHeigth) / 2), Rectf.Width, retHeigth);
         }
 
         void LoadComponents()
@@ -285,6 +285,13 @@ namespace XnaUI
             RT2dItemsBg = XnaHelper.CreateRenderTarget(
                 base.GraphicsDevice, (int)ItemsRectf.Width, (int)ItemsRectf.Height,
                 RenderTargetUsage.DiscardContents);
+            Rectf_Location = Rectf.Location;
+            ItemsRectf_Location = ItemsRectf.Location;
+            base.GraphicsDevice.SetRenderTarget(RT2dControl);
+            DrawBg();
+            base.GraphicsDevice.SetRenderTarget(RT2dItemsBg);
+            DrawItemsBg();
+            base.GraphicsDevice.SetRenderTarget(null);
         }
 
         public SharedClasses.Rectanglef GetRectf()
