@@ -463,7 +463,7 @@ namespace XnaUI
         public void DragCompleted(Vector2 point)
         {
             if (LastIndexDPoint.HasValue)
-                DrawingFunc.Invoke(new List<DPoint> { LastIndexDPoint.Value });
+                (PaintMode == PaintModes.Paint ? DrawingFunc : ErasingFunc).Invoke(new List<DPoint> { LastIndexDPoint.Value });
 
             if (IsTextureMap && IsResetTextureMapIndexAfterTouchUp)
                 TextureMapIndex = 0;
@@ -473,7 +473,7 @@ namespace XnaUI
                 Texture2D tex2d = Text2DBrushes[TextureEnd];
                 LastDPoint.Index = TextureEnd;
                 LastDPoint.Origin = new Vector2(tex2d.Width / 2f, tex2d.Height / 2f);
-                DrawingFunc.Invoke(new List<DPoint> { LastDPoint });
+                (PaintMode == PaintModes.Paint ? DrawingFunc : ErasingFunc).Invoke(new List<DPoint> { LastDPoint });
             }
 
             PathPoints[0] = PathPoints[1] = PathPoints[2] = PathPoints[3] = point;
