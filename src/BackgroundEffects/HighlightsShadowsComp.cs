@@ -538,7 +538,7 @@ namespace XnaUI
             Rectanglef switchBtnRect = new Rectanglef(ItemsRectf.X + ItemsRectf.Width / 2 - switchBtnWidth / 2, ItemsRectf.Y - SliderHeight - SliderStartY, switchBtnWidth, BtnSize);
             SwitchMaskButtons.ReSize(switchBtnRect);
 
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);
         }
