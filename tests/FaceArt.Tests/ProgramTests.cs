@@ -273,7 +273,17 @@ namespace FaceArt.Tests
 		public void MaskKeepsThePhotoInsideItInItsOwnColours()
 		{
 			var before = Pixels();
-			UseProTool<MaskComp>(" Mask");
+			UseProTool<MaskComp>(" Mask", comp =>
+			{
+				// Move, the switch's first item, and a drag pans the photo.
+				var switchView = ProgramFixture.Field<UISwitchView>(comp, "SwitchFuncButtons");
+				var items = program.Run(() => switchView.Rectf);
+				program.Tap(new Vector2(items.X + items.Width / 10, items.Center.Y));
+				var photoAt = ProgramFixture.Field<Vector2>(comp, "SpritePos");
+				var middle = program.Run(() => ProgramFixture.Field<Rectanglef>(comp, "ImageBgRectf").Center);
+				Drag(middle, middle + new Vector2(40, 40));
+				Assert.NotEqual(photoAt, ProgramFixture.Field<Vector2>(comp, "SpritePos"));
+			});
 			var after = Pixels();
 			var (width, height) = program.Run(() => (LoaddedEffects.Text2DResult.Width, LoaddedEffects.Text2DResult.Height));
 			// The mask lies over the photo's middle; outside it the mask colour fills the photo.

@@ -1524,7 +1524,7 @@ namespace XnaUI
                 {
                     case GestureType.FreeDrag:
 
-                        if (PaintMode == PaintModes.Null && !IsMultiTouchStarted)
+                        if ((PaintMode == PaintModes.Null || PaintMode == PaintModes.Move) && !IsMultiTouchStarted)
                         {
                             SpritePos += oldTouch1;
                         }
