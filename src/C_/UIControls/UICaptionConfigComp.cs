@@ -219,7 +219,7 @@ namespace XnaUI {
 
 			float rectHeight = tempY - posY;
 
-			return new Rectanglef(Rectf.X, Rectf.Y - (Rectf.Height - rectHeight) / 2f, Rectf.Width, rectHeight);
+			return new Rectanglef(Rectf.X, Rectf.Y + (Rectf.Height - rectHeight) / 2f, Rectf.Width, rectHeight);
 		}
 
 		private void LoadComponents() {
@@ -527,6 +527,17 @@ namespace XnaUI {
 			RT2dItemsBg.Dispose();
 			RT2dItemsBg = null;
 			RT2dItemsBg = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ItemsRectf.Width, (int)ItemsRectf.Height, RenderTargetUsage.DiscardContents);
+
+			Rectf_Location = Rectf.Location;
+			ItemsRectf_Location = ItemsRectf.Location;
+
+			GraphicsDevice.SetRenderTarget(RT2dControl);
+			DrawBg();
+
+			GraphicsDevice.SetRenderTarget(RT2dItemsBg);
+			DrawItemsBg();
+
+			GraphicsDevice.SetRenderTarget(null);
 		}
 		public Rectanglef GetRectf() {
 			return new Rectanglef(Rectf.X / PlatformSpec.Scale, Rectf.Y / PlatformSpec.Scale, Rectf.Width / PlatformSpec.Scale, Rectf.Height / PlatformSpec.Scale);
