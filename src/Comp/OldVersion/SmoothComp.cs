@@ -374,7 +374,7 @@ public class SmoothComp : DrawableGameComponent
         SwitchMaskButtons.ReSize(rect27);
       
        
-        Rectf = Rectf.Scale(PlatformSpec.Scale);
+        Rectf = rectf.Scale(PlatformSpec.Scale);
         ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
         Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);      
     }
