@@ -683,8 +683,8 @@ namespace XnaUI
 	    float maxBrushSize = ImageMaskView.PaintView.GetBrushSize(maxBrushSizeRatio);
 	    float minBrushSizeRatio = 100;
 	    float brushSizeStartValue = ImageMaskView.PaintView.GetBrushSize(minBrushSizeRatio) / maxBrushSize;
-	    BrushSizeStartValue = brushSizeStartValue + (1 - brushSizeStartValue) * BrushSizeStartValue;
-	    SliderBrushSize.SelectValue(BrushSizeStartValue, true);
+	    float startValue = brushSizeStartValue + (1 - brushSizeStartValue) * BrushSizeStartValue;
+	    SliderBrushSize.SelectValue(startValue, true);
 	    ImageMaskView.IsUpdateLayoutInDraw = true;
 	}
 
