@@ -1113,12 +1113,13 @@ namespace XnaUI
             Text2DSource.Dispose();
             Text2DSource = null;
             Text2DSource = newBackImage;
+            IsDisposeSourceAfterUnload = false;
             ImageCropped?.Invoke(this, new ImageCroppedEventArgs()
             {
                 Text2dResult = Text2DSource,
                 OldSize = originalSize,
                 NewSize = resultSize,
-                CropRect = new Rectanglef(CropStart.X, CropStart.Y, CropEnd.X, CropEnd.Y)
+                CropRect = new Rectanglef(CropStart.X, CropStart.Y, CropEnd.X - CropStart.X, CropEnd.Y - CropStart.Y)
             });
             ImageSizeChanged?.Invoke(this, new ImageSizeChangedEventArgs()
             {
