@@ -565,6 +565,9 @@ namespace XnaUI
 
             float SliderWidth = SwitchFuncWidth;
             float SliderHeight = PlatformSpec.SliderHeight;
+            Rectanglef SliderVibranceRectf = new(ItemsRectf.X + ItemsRectf.Width / 2 - SliderWidth / 2,
+                ItemsRectf.Y + SwitchFuncButtonsItemHeight + PlatformSpec.ItemsMargin, SliderWidth, SliderHeight);
+            SliderVibrance.ReSize(SliderVibranceRectf, false);
             float SliderY = PlatformSpec.ItemsMargin;
 
             Rectanglef SliderBrushAlphaRectf = new(ItemsRectf.X + ItemsRectf.Width / 2 - SliderWidth / 2,
@@ -586,7 +589,7 @@ namespace XnaUI
                ItemsRectf.Y - SliderHeight - SliderY, SliderWidth, SwitchFuncButtonsItemHeight);
             SwitchMaskButtons.ReSize(SwitchMaskButtonsRectf);
 
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
             Center = new Vector2(ItemsRectf.X + (ItemsRectf.Width / 2), ItemsRectf.Y + (ItemsRectf.Height / 2));
         }
