@@ -392,10 +392,11 @@ namespace XnaUI
                     Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
                 RT2dControl.Dispose();
                 RT2dControl = null;
-                RT2dControl = SharedClasses.XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height, RenderTargetUsage.DiscardContents);
+                ImageBgRectf = new SharedClasses.Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - (PlatformSpec.ItemsMargin)) * PlatformSpec.Scale - Rectf.Y);
+                RT2dControl = SharedClasses.XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height, RenderTargetUsage.DiscardContents);
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
-                UpdateImageScale(new SharedClasses.Sizef(Text2DSource.Width, Text2DSource.Height), Rectf);
+                UpdateImageScale(new SharedClasses.Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf);
                 IsUpdateLayoutInDraw = true;
             }
             else
