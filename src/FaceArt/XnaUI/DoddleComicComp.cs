@@ -229,6 +229,7 @@ namespace XnaUI
             text2d_Mouse = XnaHelper.CreateText2d("Content/ComponentIcons/1x1.png", ScaleFrameSize, new Vector2(0, 0), 0, 1, 1);
 
             FAnimationForFade = new FloatAnimation();
+            FAnimationForFade.Finished += FAnimationForFade_Finished;
             V4AnimationForResize = new Vector4Animation();
 
             IsUpdateLayoutInDraw = true;
@@ -645,13 +646,15 @@ namespace XnaUI
 
         public void UpdateSelectedTexture()
         {
-            text2dList.RemoveAt(0);
+            Text2d OldText2d = SelectedText2d;
+            text2dList.Remove(OldText2d);
 
             _ = SelectedText2d.Scale;
             Microsoft.Xna.Framework.Vector2 Position = SelectedText2d.Position;
             float Rotation = SelectedText2d.Rotation;
 
             Sizef size = new Sizef(SelectedText2d.Texture2D.Width * SelectedText2d.Scale.X, SelectedText2d.Texture2D.Height * SelectedText2d.Scale.Y);
+            OldText2d.Unload();
             SelectedText2d = XnaHelper.CreateText2d("Content/ScaleFrame/ScaleFrameS.png", 1f, Position, 0, System.Math.Min(FullScreenScaledWidth, FullScreenScaledHeight) / 20, System.Math.Min(FullScreenScaledWidth, FullScreenScaledHeight) / 1.2f);
             text2dList.Add(SelectedText2d);
             SelectedText2d.Rotation = Rotation;
