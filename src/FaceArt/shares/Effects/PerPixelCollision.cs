@@ -275,8 +275,8 @@ namespace SharedClasses
             var prevPos1 = position1 - delta1;
             var prevPos2 = position2 - delta2;
 
-            Vector2 latestVector = new Vector2(position1.X - prevPos1.X, position1.Y - prevPos1.Y);
-            Vector2 previousVector = new Vector2(position2.X - prevPos2.X, position2.Y - prevPos2.Y);
+            Vector2 latestVector = new Vector2(position2.X - position1.X, position2.Y - position1.Y);
+            Vector2 previousVector = new Vector2(prevPos2.X - prevPos1.X, prevPos2.Y - prevPos1.Y);
 
             return (float)(Math.Atan2(
                 latestVector.Y, latestVector.X) -
