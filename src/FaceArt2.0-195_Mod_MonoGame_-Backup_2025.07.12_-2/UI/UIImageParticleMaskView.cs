@@ -543,6 +543,14 @@ namespace XnaUI
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
 
+                if (RT2dControl.Width != (int)Rectf.Width || RT2dControl.Height != (int)Rectf.Height)
+                {
+                    RT2dControl.Dispose();
+                    RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height, RenderTargetUsage.DiscardContents);
+                    RT2dControlResultBackup.Dispose();
+                    RT2dControlResultBackup = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height, RenderTargetUsage.DiscardContents);
+                }
+
                 float scale = SpriteScale;
                 UpdateImageScale(new Sizef(Text2DResult.Width, Text2DResult.Height), Rectf, true);
 
