@@ -821,7 +821,7 @@ namespace XnaUI
             var MouseX = newXLocationFloat - newXLocationInt;
             var MouseY = MousePos.Y - Padding.Top;
 
-            if (MouseX >= 0 && MouseX <= ItemRatio && MouseY >= newLocation.Y && MouseY <= newLocation.Y + ItemSize.Height)
+            if (MouseX >= 0 && MouseX <= ItemRatio && MouseY >= newLocation.Y && MouseY <= newLocation.Y + ItemSize.Height && LstTextures.Count > newXLocationInt)
             {
                 SelectedIndex = newXLocationInt;
 
@@ -1063,7 +1063,7 @@ namespace XnaUI
 
             CalcCenterSliderValue(true);
 
-            var To = ItemSizeWidth_ItemLeftMargin * selectValue;
+            var To = -ItemSizeWidth_ItemLeftMargin * selectValue + (SliderTransformMode == SliderTransformModes.Zero ? 0 : MinTransformX);
             var From = Transform.X;
 
             var To2 = To;
