@@ -142,7 +142,7 @@ namespace XnaUI
                                 if (DragMode != DragModes.PositionByRangeTouch && DistanceSource < DistanceTarget)
                                 {
                                     Vector2 tmp = new Vector2(CloneSourcePos.X / SpriteScale, CloneSourcePos.Y / SpriteScale);
-                                    tmp += movedelta;
+                                    tmp += movedelta / SpriteScale;
                                     if (tmp.X < 0) tmp.X = 0;
                                     if (tmp.Y < 0) tmp.Y = 0;
                                     if (tmp.X > Text2DSource.Width)
@@ -151,12 +151,12 @@ namespace XnaUI
                                         tmp.Y = Text2DSource.Height;
                                     Vector2 change = tmp - new Vector2(CloneSourcePos.X / SpriteScale, CloneSourcePos.Y / SpriteScale);
 
-                                    CloneSourcePos += change;
+                                    CloneSourcePos += change * SpriteScale;
                                 }
                                 else
                                 {
                                     Vector2 tmp = new Vector2(SelectedText2d.Position.X / SpriteScale, SelectedText2d.Position.Y / SpriteScale);
-                                    tmp += movedelta;
+                                    tmp += movedelta / SpriteScale;
                                     if (tmp.X < 0) tmp.X = 0;
                                     if (tmp.Y < 0) tmp.Y = 0;
                                     if (tmp.X > Text2DSource.Width)
@@ -164,7 +164,7 @@ namespace XnaUI
                                     if (tmp.Y > Text2DSource.Height)
                                         tmp.Y = Text2DSource.Height;
                                     Vector2 change = tmp - new Vector2(SelectedText2d.Position.X / SpriteScale, SelectedText2d.Position.Y / SpriteScale);
-                                    SelectedText2d.Position += change;
+                                    SelectedText2d.Position += change * SpriteScale;
                                     dropModes = UpdateSeamlessBlendModes.Blend;
                                 }
 
