@@ -276,6 +276,7 @@ namespace XnaUI {
 				MaxTransformX = -ItemsWidth + ItemsRectf.Width / 2.0f + ItemSizeOrigin.X;
 
 				if (SliderSelectMode == SliderSelectModes.Near) {
+					SelectValue(LastValue, false);
 					SelectNearValue();
 				} else {
 					SelectValue(LastValue, false);
@@ -305,6 +306,9 @@ namespace XnaUI {
 				SliderSelectMode == SliderSelectModes.OnlyAnimationNear) {
 				if (IsSelectNearValue) {
 					SelectNearValue();
+					if (!IsSelectNearValue) {
+						return;
+					}
 				}
 			}
 			Value = CalcCenterSliderValue();
@@ -545,6 +549,7 @@ namespace XnaUI {
 			}
 
 			if (Transform.X == TargetX) {
+				Value = CalcCenterSliderValue();
 				if (SendTouchCaptureFinished) {
 					if (TouchCaptureFinished != null) {
 						TouchCaptureFinished(this, null);
