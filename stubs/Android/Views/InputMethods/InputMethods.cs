@@ -15,6 +15,14 @@ namespace Android.Views.InputMethods
 			return true;
 		}
 
+		public bool ShowSoftInput(Android.Views.View view, ShowFlags flags)
+		{
+			if (view is not Android.Widget.EditText editText)
+				return false;
+			Target = editText;
+			return true;
+		}
+
 		// A character typed in the game window: text goes to the keyboard's EditText; Backspace deletes, Enter is "Done".
 		internal static void Type(char character)
 		{
@@ -28,6 +36,14 @@ namespace Android.Views.InputMethods
 		None = 0,
 		ImplicitOnly = 1,
 		NotAlways = 2,
+	}
+
+	[System.Flags]
+	public enum ShowFlags
+	{
+		None = 0,
+		Implicit = 1,
+		Forced = 2,
 	}
 
 	public enum ImeAction

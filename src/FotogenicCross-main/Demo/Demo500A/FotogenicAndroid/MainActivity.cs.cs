@@ -691,7 +691,7 @@ namespace FaceArt
         public void ShowKeyboard(TextView textView)
         {
             InputMethodManager imm = (InputMethodManager)GetSystemService(Context.InputMethodService);
-            imm.HideSoftInputFromWindow(textView.WindowToken, HideSoftInputFlags.ImplicitOnly);
+            imm.ShowSoftInput(textView, ShowFlags.Implicit);
         }
 
         public float ScreenScale
