@@ -27,7 +27,7 @@ namespace Android.Net
 			get { return HasNetwork() ? new NetworkInfo() : null; }
 		}
 
-		// The callback hears OnAvailable when a network is there now, and again whenever one comes.
+		// The callback hears OnAvailable when a network is there now, and again whenever one comes; OnLost when it goes.
 		public void RegisterNetworkCallback(NetworkRequest request, NetworkCallback networkCallback)
 		{
 			if (HasNetwork())
@@ -36,6 +36,8 @@ namespace Android.Net
 			{
 				if (e.IsAvailable && HasNetwork())
 					networkCallback.OnAvailable(new Network());
+				else if (!e.IsAvailable)
+					networkCallback.OnLost(new Network());
 			};
 		}
 
@@ -46,6 +48,10 @@ namespace Android.Net
 			}
 
 			public virtual void OnUnavailable()
+			{
+			}
+
+			public virtual void OnLost(Network network)
 			{
 			}
 		}

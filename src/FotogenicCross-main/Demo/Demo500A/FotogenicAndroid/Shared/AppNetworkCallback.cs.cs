@@ -16,5 +16,11 @@ namespace FaceArt.Shared
             IsNetworkAvailable = false;
             base.OnUnavailable();
         }
+
+        public override void OnLost(Network network)
+        {
+            IsNetworkAvailable = false;
+            base.OnLost(network);
+        }
     }
 }
