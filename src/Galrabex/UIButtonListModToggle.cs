@@ -204,6 +204,7 @@ namespace XnaUI
         {
             Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = new Rectanglef(Padding.Left + Rectf.X, Padding.Top + Rectf.Y, Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
+            CalcFrames();
 
             RT2dControl.Dispose();
             RT2dControl = null;
@@ -225,7 +226,6 @@ namespace XnaUI
             RT2dItemBg = null;
             RT2dItemBg = XnaHelper.CreateRenderTarget(base.GraphicsDevice, (int)ItemSize.Width, (int)ItemSize.Height, RenderTargetUsage.DiscardContents);
 
-            CalcFrames();
             this.ItemSizeV = new Vector2(ItemSize.Width, ItemSize.Height);
             this.ItemSizeOrigin = new Vector2(ItemSize.Width / 2, ItemSize.Height / 2);
             Rectf_Location = Rectf.Location;
@@ -423,7 +423,7 @@ namespace XnaUI
                 for (int i = 0; i < Row; i++)
                 {
                     int index = j + (i * Col);
-                    if (index >= Col * Row)
+                    if (index >= Frames.Length)
                         continue;
 
                     var rect = new Rectanglef(BorderThickness + ((j + 1) * pw + j * w), BorderThickness + ((i + 1) * pw + i * h), w, h);
@@ -587,7 +587,7 @@ namespace XnaUI
                                     }
                                 }
                                 else
-                                    textStart.X = ItemSizeV.X - rt.Width - iconleftMargin * 1;
+                                    textStart.X = Frames[i].Location.X + ItemSizeV.X - rt.Width - iconleftMargin * 1;
                             }
                             else
                             {
@@ -728,7 +728,7 @@ namespace XnaUI
                                     org = new Vector2(0, textSize.Y * 0.5f);//アイコンレクトと文字を中央に配置する用の距離（固定）
                                     if (ii != 0)
                                     {
-                                        pos.X = ItemSizeV.X - textSize.X * TextScale - iconleftMargin * 1;
+                                        pos.X = Frames[i].Location.X + ItemSizeV.X - textSize.X * TextScale - iconleftMargin * 1;
                                     }
                                 }
                                 else
