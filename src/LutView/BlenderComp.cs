@@ -1192,13 +1192,14 @@ namespace XnaUI
 
                 RT2dControl.Dispose();
                 RT2dControl = null;
-                RT2dControl = CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height, RenderTargetUsage.DiscardContents);
+                ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
+                RT2dControl = CreateRenderTarget(GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height, RenderTargetUsage.DiscardContents);
 
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
 
                 float lastSpriteScale = SpriteScale;
-                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), Rectf);
+                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf);
 
                 SelectedText2d.MinSize = Math.Min(FullScreenScaledWidth, FullScreenScaledHeight) / 20;
                 SelectedText2d.MaxSize = Math.Min(FullScreenScaledWidth, FullScreenScaledHeight) / 1.2f;
@@ -1334,7 +1335,7 @@ namespace XnaUI
                 Vector4 v = V4AnimationForResize.Update(gameTime);
                 ReSize(new Rectanglef(v.X, v.Y, v.Z, v.W));
             }
-            if (IsShowBrushCursor && PaintView.IsBrushSizeChanged)
+            if (IsShowBrushCursor && PaintView != null && PaintView.IsBrushSizeChanged)
             {
                 CreateBrushCursor();
             }
