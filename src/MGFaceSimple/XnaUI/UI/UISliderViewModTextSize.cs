@@ -204,7 +204,7 @@ namespace XnaUI
 				MinTransformX = LeftIconSize.Width + IconMargin + BorderThickness;
 				MaxTransformX = MinTransformX + ItemsRectf.Width - MinTransformX;
 				Transform = new Vector2(MinTransformX, 0);
-				ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Math.Abs(Min) + Max), ItemsRectf.Height);
+				ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Max - Min), ItemsRectf.Height);
 				ItemsRectfForDrag = new Rectanglef((ItemsBgRectf.X - ThumbScale * RT2dThumb.Width / 2),
 												   ItemsBgRectf.Y,
 												   ItemsBgRectf.Width + ThumbScale * RT2dThumb.Width * 2,
@@ -212,13 +212,13 @@ namespace XnaUI
 			}
 
 			var MaxMin = Max - Min;
-			var MV = Value / MaxMin;
+			var MV = (Value - Min) / MaxMin;
 
 			TAnimation = new FloatAnimation();
 			TAnimation.Finished += FAnimation_Finished;
 
 			Transform = new Vector2(MinTransformX + (MaxTransformX - MinTransformX) * MV, 0);
-			ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Math.Abs(Min) + Max), ItemsRectf.Height);
+			ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Max - Min), ItemsRectf.Height);
 			SelectedIndex = (int)Math.Ceiling((Transform.X - MinTransformX) / ItemSize.Width) - 1;
 			Rectf_Location = Rectf.Location;
 			ItemsRectf_Location = ItemsRectf.Location;
@@ -287,7 +287,7 @@ namespace XnaUI
 				MinTransformX = LeftIconSize.Width + IconMargin + ItemsRectf.Height / 2 * IconScale;
 				MaxTransformX = MinTransformX + ItemsRectf.Width - ItemsRectf.Height / 2;
 				Transform = new Vector2(MinTransformX + (MaxTransformX - MinTransformX) * PrevAnimPos, 0f);
-				ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Math.Abs(Min) + Max), ItemsRectf.Height);
+				ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Max - Min), ItemsRectf.Height);
 				ItemsRectfForDrag = ItemsBgRectf; // Драг.
 			}
 			else
@@ -295,7 +295,7 @@ namespace XnaUI
 				MinTransformX = LeftIconSize.Width + IconMargin + BorderThickness;
 				MaxTransformX = MinTransformX + ItemsRectf.Width - MinTransformX;
 				Transform = new Vector2(MinTransformX + (MaxTransformX - MinTransformX) * PrevAnimPos, 0f);
-				ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Math.Abs(Min) + Max), ItemsRectf.Height);
+				ItemSize = new Sizef((MaxTransformX - MinTransformX) / (Max - Min), ItemsRectf.Height);
 				ItemsRectfForDrag = new Rectanglef((ItemsBgRectf.X - ThumbScale * RT2dThumb.Width / 2),
 												   ItemsBgRectf.Y,
 												   ItemsBgRectf.Width + ThumbScale * RT2dThumb.Width * 2,
@@ -310,6 +310,7 @@ namespace XnaUI
 
 			GraphicsDevice.SetRenderTarget(RT2dControl);
 			DrawBg();
+			GraphicsDevice.SetRenderTarget(null);
 			DrawItemsBg();
 			GraphicsDevice.SetRenderTarget(null);
 		}
@@ -361,9 +362,9 @@ namespace XnaUI
 			{
 				indexf = 0;
 			}
-			else if(indexf > Max + Math.Abs(Min))
+			else if(indexf > Max - Min)
 			{
-				indexf = Max + Math.Abs(Min);
+				indexf = Max - Min;
 			}
 
 			if(SelectedIndex != indexf || (FloatingPoint && Transform.X != TempTransform.X))
@@ -553,11 +554,11 @@ namespace XnaUI
 		public void SelectValue(float value)
 		{
 			var MaxMin = Max - Min;
-			var MV = value / MaxMin;
+			var MV = (value - Min) / MaxMin;
 
 			var NextPos = new Vector2(MinTransformX + (MaxTransformX - MinTransformX) * MV, 0);
 
-			var indexf = (float)Math.Ceiling((double)((NextPos.X - MinTransformX) / ItemSize.Width)) - 1;
+			var indexf = (float)Math.Round((double)((NextPos.X - MinTransformX) / ItemSize.Width));
 
 			var PrevPos = Transform.X;
 
@@ -591,7 +592,7 @@ namespace XnaUI
 			{
 				var valuePart = (MaxTransformX - MinTransformX) / (((float)Math.Round(Transform.X, 3)) - (float)(Math.Round(MinTransformX, 3)));
 
-				var maxmin = Math.Abs(Max) - Math.Abs(Min);
+				var maxmin = Max - Min;
 				Value = Min + maxmin / valuePart;
 			}
 			else
