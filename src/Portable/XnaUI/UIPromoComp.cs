@@ -103,7 +103,7 @@ namespace XnaUI
                         returnString = returnString + line + '\n';
                         line = string.Empty;
                     }
-                    line = line + textitem + ' ';
+                    line = line + textitem;
                 }
             }
             return returnString + line;
@@ -209,7 +209,7 @@ namespace XnaUI
 
         public void UpdatePos(float x, float y)
         {
-            Rectf = new Rectanglef(x, y, Rectf.Width, Rectf.Height);
+            Rectf = new Rectanglef(x, y, Rectf.Width / PlatformSpec.Scale, Rectf.Height / PlatformSpec.Scale);
             ItemsRectf = new Rectanglef(Padding.Left + Rectf.X, Padding.Top + Rectf.Y, Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
 
             Rectf = Rectf.Scale(PlatformSpec.Scale);
@@ -226,7 +226,7 @@ namespace XnaUI
         {
             if (RT2dDesc != null) { RT2dDesc.Dispose(); RT2dDesc = null; }
 
-            float LineHeight = (Rectf.Width - PlatformSpec.ItemsMargin * 2) / PlatformSpec.Scale;
+            float LineHeight = (Rectf.Width / PlatformSpec.Scale - PlatformSpec.ItemsMargin * 2) * PlatformSpec.Scale;
             PromoDesc = WordWrap(Content, LineHeight, (DescScale * PlatformSpec.AddFitScale));
             DrawDesc();
         }
@@ -264,6 +264,17 @@ namespace XnaUI
             RT2dItemsBg.Dispose();
             RT2dItemsBg = null;
             RT2dItemsBg = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ItemsRectf.Width, (int)ItemsRectf.Height);
+
+            Rectf_Location = Rectf.Location;
+            ItemsRectf_Location = ItemsRectf.Location;
+
+            GraphicsDevice.SetRenderTarget(RT2dControl);
+            DrawBg();
+
+            GraphicsDevice.SetRenderTarget(RT2dItemsBg);
+            DrawItemsBg();
+
+            GraphicsDevice.SetRenderTarget(null);
         }
 
         public Rectanglef GetRectf()
