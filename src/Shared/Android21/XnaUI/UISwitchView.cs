@@ -533,6 +533,7 @@ namespace XnaUI
 
         void DrawItemsBg()
         {
+            base.GraphicsDevice.SetRenderTarget(RT2dItemsBg);
             base.GraphicsDevice.Clear(Color.Transparent);
 
             XnaHelper.DrawItemsBg(ref RT2dItemsBg, ItemsRectf.Width, ItemsRectf.Height, CornerRadius, BorderThickness, ItemsBgColor, BorderColor, null);
