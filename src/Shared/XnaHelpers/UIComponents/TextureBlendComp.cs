@@ -774,7 +774,7 @@ namespace XnaUI
 
             SwitchMaskButtons.ReSize(SwitchMaskButtons_rectf);
 
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
 
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2,
