@@ -3995,6 +3995,7 @@ namespace SharedClasses
         {
 			Intent sharingIntent = new Intent(Intent.ActionSend);
 			sharingIntent.SetType("image/jpeg");
+			sharingIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
 			if (LastSavedFile == null)
 				sharingIntent.PutExtra(Intent.ExtraStream, LastSavedFileUri);
 			else

@@ -122,6 +122,7 @@ namespace Android.Content
 	[Flags]
 	public enum ActivityFlags
 	{
+		GrantReadUriPermission = 0x1,
 		ClearTask = 0x8000,
 		ExcludeFromRecents = 0x800000,
 		NewTask = 0x10000000,
