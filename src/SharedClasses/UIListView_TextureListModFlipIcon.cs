@@ -663,6 +663,7 @@ namespace XnaUI
       void SetSelectedIndex()
       {
          int tempSelectedIndex = SelectedIndex;
+         bool isItemTapped = false;
 
          Vector2 ds = new Vector2(TouchLoc.Position.X - Rectf.X, TouchLoc.Position.Y - Rectf.Y);
          Vector2 transformValue = Transform - ds - _Padding;
@@ -679,10 +680,10 @@ namespace XnaUI
 
          if (itemIndexValue >= 0 && itemIndexValue <= ItemRatio && itemIndexValue2 >= itemPos.Y && itemIndexValue2 <= itemPos.Y + ItemSize.Height)
          {
-            SelectedIndex = index;
             if (LstTextures.Count > index)
             {
                SelectedIndex = index;
+               isItemTapped = true;
             }
          }
          else if (IsUnselectItemIsPointOutSide)
@@ -697,7 +698,7 @@ namespace XnaUI
                LastIndex = tempSelectedIndex
             });
 
-         if (tempSelectedIndex == SelectedIndex)
+         if (isItemTapped && tempSelectedIndex == SelectedIndex)
          {
             if (FlipChanged != null)
                FlipChanged(this, null);
@@ -705,7 +706,7 @@ namespace XnaUI
             if (SpriteEffect == SpriteEffects.None) SpriteEffect = SpriteEffects.FlipHorizontally;
             else SpriteEffect = SpriteEffects.None;
          }
-         else
+         else if (tempSelectedIndex != SelectedIndex)
          {
             SpriteEffect = SpriteEffects.None;
          }
