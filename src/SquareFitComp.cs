@@ -458,12 +458,14 @@ namespace XnaUI
 					Rectf.Width - (Padding.Left + Padding.Right),
 					Rectf.Height - (Padding.Top + Padding.Bottom));
 
+				ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
+
 				
 				RT2dControl.Dispose();
 				RT2dControl = null;
 
 				RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice,
-					(int)Rectf.Width, (int)Rectf.Height);
+					(int)ImageBgRectf.Width, (int)ImageBgRectf.Height);
 
 				//
 				Rectf_Location = Rectf.Location;
@@ -471,7 +473,7 @@ namespace XnaUI
 
 				//
 				// zoom & pan
-				UpdateImageScale(new Sizef(RT2dEff.Width, RT2dEff.Height), Rectf, true);
+				UpdateImageScale(new Sizef(RT2dEff.Width, RT2dEff.Height), ImageBgRectf, true);
 
 				//
 				{
@@ -863,10 +865,10 @@ namespace XnaUI
 			}
 
 			if (IsComponentAnimation)
-				SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState,
+				SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState,
 						  null, null, null, null, MatrixComponentAnimation);
 			else
-				SBatch.Begin(SpriteSortMode.BackToFront, PlatformSpec.BlendState,
+				SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState,
 						  null, null, null, null, null);
 
 
@@ -994,6 +996,7 @@ namespace XnaUI
 			Text2DSource = null;
 
 			Text2DSource = RT2dEff;			
+			IsDisposeSourceAfterUnload = false;
 			RT2dEff = new RenderTarget2D(GraphicsDevice, 1, 1);
 
 			if (ImageSizeChanged != null)
