@@ -106,7 +106,7 @@ namespace XnaUI
                         lines += line + "\n";
                         line = string.Empty;
                     }
-                    line += s + " ";
+                    line += s;
                 }
             }
 
@@ -265,6 +265,17 @@ namespace XnaUI
             RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height);
             RT2dItemsBg.Dispose(); RT2dItemsBg = null;
             RT2dItemsBg = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ItemsRectf.Width, (int)ItemsRectf.Height);
+
+            Rectf_Location = Rectf.Location;
+            ItemsRectf_Location = ItemsRectf.Location;
+
+            GraphicsDevice.SetRenderTarget(RT2dControl);
+            DrawBg();
+
+            GraphicsDevice.SetRenderTarget(RT2dItemsBg);
+            DrawItemsBg();
+
+            GraphicsDevice.SetRenderTarget(null);
         }
         public SharedClasses.Rectanglef GetRectf()
         {
