@@ -255,6 +255,7 @@ namespace XnaUI
                     {
                         DragCompleted();
                     }
+                    IsTouchCaptured = false;
                 }
             }
             else
@@ -270,8 +271,8 @@ namespace XnaUI
 
             Vector2 LocInRectf = new Vector2(TouchLoc.Position.X - Rectf.X - Padding.Left, TouchLoc.Position.Y - Rectf.Y - Padding.Top);
 
-            Rectanglef yTopRect = new Rectanglef(ItemsRectf.X, TransformYTop - MinSpace, ItemsRectf.Width, SizeText2dArrow.Height + MinSpace * 2);
-            Rectanglef yBottomRect = new Rectanglef(ItemsRectf.X, TransformYBottom - MinSpace, ItemsRectf.Width, SizeText2dArrow.Height + MinSpace * 2);
+            Rectanglef yTopRect = new Rectanglef(0, TransformYTop - MinSpace, ItemsRectf.Width, SizeText2dArrow.Height + MinSpace * 2);
+            Rectanglef yBottomRect = new Rectanglef(0, TransformYBottom - MinSpace, ItemsRectf.Width, SizeText2dArrow.Height + MinSpace * 2);
 
             if (yBottomRect.Contains(LocInRectf))
             {
