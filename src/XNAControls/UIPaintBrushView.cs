@@ -979,6 +979,7 @@ namespace XnaUI
             SBatch.Begin(SpriteSortMode.Immediate, PlatformSpec.BlendState, null, null, null, null);
             SBatch.Draw(RT2dPaintBackupForEraser, new Rectangle(0, 0, RT2dPaintBackup.Width, RT2dPaintBackup.Height), null, Color.White, 0, Vector2.Zero, spriteEffect, 0);
             SBatch.End();
+            GraphicsDevice.SetRenderTarget(null);
             IsUpdateLayoutInDraw = true;
         }
 
