@@ -297,6 +297,7 @@ namespace XnaUI
                 RT2dItemBg.Dispose();
                 RT2dItemBg = null;
                 RT2dItemBg = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ItemSize.Width, (int)ItemSize.Height);
+                ItemPos = new Vector2(RT2dItemBg.Width - RT2dItemBg.Width * IconScale, RT2dItemBg.Height - RT2dItemBg.Height * IconScale) / 2;
             }
             ItemsRectfSizeOrigin = new Vector2(ItemsRectf.Width / 2, ItemsRectf.Height / 2);
             Endf = ItemsRectf.Width / ItemSizeWidth_ItemLeftMargin;
