@@ -260,6 +260,7 @@ namespace XnaUI
 			Rectf = rectf.Scale(PlatformSpec.Scale);
 			ItemsRectf = new Rectanglef(Padding.Left + Rectf.X, Padding.Top + Rectf.Y,
 				Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
+			CalcFrames((PlatformSpec.ItemsMargin * 3 + PlatformSpec.SliderHeight * 0.75f * 2) * PlatformSpec.Scale);
 			RT2dControl.Dispose(); RT2dControl = null;
 			RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height);
 			RT2dItems.Dispose(); RT2dItems = null;
@@ -423,6 +424,7 @@ namespace XnaUI
 		private void CheckButtonPressed()
 		{
 			var pZero = new Vector2(TouchLoc.Position.X - Rectf.X - Padding.Left, TouchLoc.Position.Y - Rectf.Y - Padding.Top);
+			var lastIndex = SelectedIndex;
 			if (IsUnselectItemIsPointOutSide)
 				SelectedIndex = -1;
 			bool itemSelected = false;
@@ -432,13 +434,13 @@ namespace XnaUI
 				{
 					if (isDragStarted)
 						DragStartedIndex = i;
-					if (SelectedIndex != i)
+					itemSelected = true;
+					if (lastIndex != i)
 					{
-						itemSelected = true;
 						if (ItemSelected != null)
-							ItemSelected(this, new ItemSelectedEventArgs() { Index = i, LastIndex = SelectedIndex });
-						SelectedIndex = i;
+							ItemSelected(this, new ItemSelectedEventArgs() { Index = i, LastIndex = lastIndex });
 					}
+					SelectedIndex = i;
 					break;
 				}
 			}
