@@ -368,7 +368,7 @@ namespace XnaUI
                 for (int i = 0; i < Row; i++)
                 {
                     int index = j + (i * Col);
-                    if (index >= Col * Row)
+                    if (index >= Frames.Length)
                         continue;
 
                     var rect = new Rectanglef(BorderThickness + ((j + 1) * pw + j * w), BorderThickness + ((i + 1) * pw + i * h), w, h);
