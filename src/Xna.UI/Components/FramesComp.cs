@@ -229,6 +229,7 @@ namespace XnaUI
             UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf);
 
             FAnimationForFade = new FloatAnimation();
+            FAnimationForFade.Finished += FAnimationForFade_Finished;
             V4AnimationForResize = new Vector4Animation();
 
             IsUpdateLayoutInDraw = true;
