@@ -1037,7 +1037,7 @@ namespace XnaUI
             BrushSizeValue = SliderBrushSize.Value;
             if (PaintBrush.IsClassicBrush)
             {
-                PaintBrush.UpdateBrush(HardnessValue, BrushSizeValue);
+                PaintBrush.UpdateBrush(PaintBrush.Hardness, BrushSizeValue);
             }
             else
             {
@@ -1052,7 +1052,7 @@ namespace XnaUI
         private void SliderHardnessChanged()
         {
             HardnessValue = SliderHardness.Value;
-            PaintBrush.UpdateBrush(HardnessValue, BrushSizeValue);
+            PaintBrush.UpdateBrush(HardnessValue, SliderBrushSize.Value);
         }
         private void SliderGrayScaleChanged()
         {
