@@ -349,7 +349,7 @@ namespace XnaUI
 
             float TitleHeight = SharedClasses.PlatformSpec.PanelHeight;
 
-            Rectf = Rectf.Scale(SharedClasses.PlatformSpec.Scale);
+            Rectf = rectf.Scale(SharedClasses.PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(SharedClasses.PlatformSpec.Scale);
 
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2f, ItemsRectf.Y + ItemsRectf.Height / 2f);
