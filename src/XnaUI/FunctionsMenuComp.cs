@@ -209,7 +209,7 @@ namespace XnaUI
                         wrappedText += currentLine + "\n";
                         currentLine = string.Empty; // Reset the current line
                     }
-                    currentLine += word + " ";
+                    currentLine += word;
                 }
             }
 
