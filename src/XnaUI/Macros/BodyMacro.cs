@@ -27,7 +27,7 @@ namespace XnaUI
                     new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(179f, 246.5f), TouchLocationState.Moved, new Vector2(182.8f, 246.5f)) }),
                     new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(175.2f, 246.5f), TouchLocationState.Moved, new Vector2(179f, 246.5f)) }),
                     new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Moved, new Vector2(171.5f, 246.5f), TouchLocationState.Moved, new Vector2(175.2f, 246.5f)) }),
-                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(150f, 345f), TouchLocationState.Moved, new Vector2(150f, 345f)) })
+                    new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Released, new Vector2(171.5f, 246.5f), TouchLocationState.Moved, new Vector2(171.5f, 246.5f)) })
                 };
             }
         }
