@@ -266,7 +266,7 @@ namespace XnaUI
         {
             ItemsRectf=new Rectanglef(Padding.Left+rectf.X,Padding.Top+rectf.Y,rectf.Width-(Padding.Left+Padding.Right),rectf.Height-(Padding.Top+Padding.Bottom));
             float panelHeight=PlatformSpec.PanelHeight;
-            Rectf=Rectf.Scale(PlatformSpec.Scale);
+            Rectf=rectf.Scale(PlatformSpec.Scale);
             ItemsRectf=ItemsRectf.Scale(PlatformSpec.Scale);
             Center=new Vector2(ItemsRectf.X+(ItemsRectf.Width/2.0f),ItemsRectf.Y+(ItemsRectf.Height/2.0f));
         }
