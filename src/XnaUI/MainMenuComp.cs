@@ -242,7 +242,7 @@ namespace XnaUI {
 		public void ReSize(SharedClasses.Rectanglef rectf) {
 			ItemsRectf = new SharedClasses.Rectanglef(Padding.Left + rectf.X, Padding.Top + rectf.Y, rectf.Width - (Padding.Left + Padding.Right), rectf.Height - (Padding.Top + Padding.Bottom));
 			var centerHeight = SharedClasses.PlatformSpec.PanelHeight;
-			Rectf = Rectf.Scale(SharedClasses.PlatformSpec.Scale);
+			Rectf = rectf.Scale(SharedClasses.PlatformSpec.Scale);
 			ItemsRectf = ItemsRectf.Scale(SharedClasses.PlatformSpec.Scale);
 			Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);
 
