@@ -265,7 +265,7 @@ namespace XnaUI
                 rectf.Height - (this.Padding.Top + this.Padding.Bottom));
 
             var fPanelHeight = SharedClasses.PlatformSpec.PanelHeight;
-            this.Rectf = this.Rectf.Scale(SharedClasses.PlatformSpec.Scale);
+            this.Rectf = rectf.Scale(SharedClasses.PlatformSpec.Scale);
             this.ItemsRectf = this.ItemsRectf.Scale(SharedClasses.PlatformSpec.Scale);
         }
 
