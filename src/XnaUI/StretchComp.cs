@@ -486,7 +486,10 @@ namespace XnaUI
             Text2DSource = Text2DWork = RT2dResult;
 
             if (ImageSizeChanged != null)
+            {
+                IsDisposeSourceAfterUnload = false;
                 ImageSizeChanged(this, new ImageSizeChangedEventArgs() { Text2dResult = Text2DSource });
+            }
         }
 
         public void Unload()
