@@ -424,12 +424,14 @@ namespace XnaUI
 
                 RT2dControl.Dispose();
                 RT2dControl = null;
-                RT2dControl = XnaHelper.CreateRenderTarget(this.GraphicsDevice, (int)this.Rectf.Width, (int)this.Rectf.Height, RenderTargetUsage.DiscardContents);
+                this.ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, this.Rectf.Width, ((this.ComponentsStartY - SharedClasses.PlatformSpec.ItemsMargin) * SharedClasses.PlatformSpec.Scale) - this.Rectf.Y);
+                RT2dControl = XnaHelper.CreateRenderTarget(this.GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height, RenderTargetUsage.DiscardContents);
 
                 this.Rectf_Location = this.Rectf.Location;
                 this.ItemsRectf_Location = this.ItemsRectf.Location;
+                this.ScreenCenter = new Vector2(this.ImageBgRectf.Width / 2f + this.ImageBgRectf.X, this.ImageBgRectf.Height / 2f + this.ImageBgRectf.Y);
                 var prevSpriteScale = SpriteScale;
-                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), this.Rectf);
+                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), this.ImageBgRectf);
 
                 foreach (var item in text2dList)
                 {
