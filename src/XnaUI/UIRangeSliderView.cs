@@ -185,8 +185,8 @@ namespace XnaUI
             MinTransformX           = ThumbLineThickness / 2.0f + (Text2dCenterThumb.Width * ThumbScale) / 2.0f;
             MaxTransformX           = ItemsRectf.Width   - ThumbLineThickness / 2.0f - (Text2dCenterThumb.Width * ThumbScale) / 2.0f;
 
-            TransformMin            = new Microsoft.Xna.Framework.Vector2(MinTransformX + ((MaxTransformX - MinTransformX) * oldPosR), 0);
-            TransformMax            = new Microsoft.Xna.Framework.Vector2(MinTransformX + ((MaxTransformX - MinTransformX) * oldPosG), 0);
+            TransformMin            = new Microsoft.Xna.Framework.Vector2(MinTransformX + ((MaxTransformX - MinTransformX) * oldPosR), (ItemsRectf.Height / 2.0f) + (Text2dCenterThumb.Height * ThumbScale) / 2.0f);
+            TransformMax            = new Microsoft.Xna.Framework.Vector2(MinTransformX + ((MaxTransformX - MinTransformX) * oldPosG), (ItemsRectf.Height / 2.0f) + (Text2dCenterThumb.Height * ThumbScale) / 2.0f);
             TransformCenter         = new Microsoft.Xna.Framework.Vector2(MinTransformX + ((MaxTransformX - MinTransformX) * oldPosB), 0);
 
             SBatch.GraphicsDevice.SetRenderTarget(RT2dControl);
@@ -475,16 +475,16 @@ namespace XnaUI
             Microsoft.Xna.Framework.Vector4 toMinTransform      = new Microsoft.Xna.Framework.Vector4(MaxTransformX,        MaxTransformX,      MaxTransformX,      0.6f);
             Microsoft.Xna.Framework.Vector4 posTransform        = new Microsoft.Xna.Framework.Vector4(TransformMin.X,       TransformCenter.X, TransformMax.X,     0.3f);
 
-            float range                                         = (MaxTransformX - MinTransformX) / Max;
-            float tMinTransform                                 = MinTransformX + range * minValue;
-            float tMaxTransform                                 = MinTransformX + range * maxValue;
-            float prop                                          = (tMaxTransform - tMinTransform) / Max;
+            float range                                         = (MaxTransformX - MinTransformX) / (Max - Min);
+            float tMinTransform                                 = MinTransformX + range * (minValue - Min);
+            float tMaxTransform                                 = MinTransformX + range * (maxValue - Min);
+            float prop                                          = (tMaxTransform - tMinTransform) / (Max - Min);
 
             ValueMin                                            = minValue;
             ValueCenter                                         = centerValue;
             ValueMax                                            = maxValue;
 
-            Microsoft.Xna.Framework.Vector4 transForm           = new Microsoft.Xna.Framework.Vector4(tMinTransform,     (tMinTransform + prop * centerValue), tMaxTransform    , 0.6f);
+            Microsoft.Xna.Framework.Vector4 transForm           = new Microsoft.Xna.Framework.Vector4(tMinTransform,     (tMinTransform + prop * (centerValue - Min)), tMaxTransform    , 0.6f);
 
             V4TAnimation.Init(posTransform, transForm, fromMinTransform, toMinTransform, XNAAnimation.Quadratic.EaseOut, MaxDuralation, false, false, 0);
 
@@ -609,7 +609,7 @@ namespace XnaUI
         {
             float oldPosR = (TransformMax.X - TransformMin.X) / ((float)Math.Round(TransformCenter.X) - (float)Math.Round(TransformMin.X));
 
-            float length    = Math.Abs(Min) + Math.Abs(Max);
+            float length    = Max - Min;
             ValueCenter     = Min + (length / oldPosR);
 
             if (ValueCenter < Min)
@@ -628,7 +628,7 @@ namespace XnaUI
         void CalcMinValue()
         {
             float oldPosR   = (MaxTransformX - MinTransformX) / ((float)Math.Round(TransformMin.X) - (float)Math.Round(MinTransformX));
-            float length    = Math.Abs(Min) + Math.Abs(Max);
+            float length    = Max - Min;
             ValueMin        = Min + (length / oldPosR);
 
             if (ValueMin < Min)
@@ -641,7 +641,7 @@ namespace XnaUI
         void CalcMaxValue()
         {
             float oldPosR   = (MaxTransformX - MinTransformX) / ((float)Math.Round(TransformMax.X) - (float)Math.Round(MinTransformX));
-            float length    = Math.Abs(Min) + Math.Abs(Max);
+            float length    = Max - Min;
             ValueMax        = Min + (length / oldPosR);
 
             if (ValueMax > Max)
