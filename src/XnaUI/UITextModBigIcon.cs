@@ -351,11 +351,13 @@ namespace XnaUI
 
 			if (IsComponentAnimation)
 			{
-				SBatch.Begin(SpriteSortMode.FrontToBack, PlatformSpec.BlendState, null, null, null, null, MatrixComponentAnimation);
+				SBatch.Begin(SpriteSortMode.FrontToBack, PlatformSpec.BlendState, null, null, null,
+					FAnimationForFade.IsAnimation ? EffFade : null, MatrixComponentAnimation);
 			}
 			else
 			{
-				SBatch.Begin(SpriteSortMode.FrontToBack, PlatformSpec.BlendState);
+				SBatch.Begin(SpriteSortMode.FrontToBack, PlatformSpec.BlendState, null, null, null,
+					FAnimationForFade.IsAnimation ? EffFade : null);
 			}
 			//FadeAnimation
 
@@ -503,7 +505,8 @@ namespace XnaUI
 
 			AdditionVOrginOffset = TextSize * TextScale / 2;
 
-			TextPosition = new Vector2(ItemSize.Width / 2 - AdditionVOrginOffset.X,
+			TextPosition = new Vector2((SwitchMode == SwitchModes.TextAndIcon && ButtonContentMode == ButtonContentModes.Horizontal)
+				? TextPosition.X : ItemSize.Width / 2 - AdditionVOrginOffset.X,
 				(ItemSize.Height - ItemSize.Height / 2) - AdditionVOrginOffset.Y);
 
 			SBatch.Begin(SpriteSortMode.FrontToBack, PlatformSpec.BlendState);
