@@ -668,14 +668,15 @@ namespace XnaUI
 
                 RT2dControl?.Dispose();
                 RT2dControl = null;
-                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height,
+                ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
+                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height,
                 RenderTargetUsage.DiscardContents);
 
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
 
                 var scale = SpriteScale;
-                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), Rectf);
+                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf);
                 IsUpdateLayoutInDraw = true;
             }
             else
