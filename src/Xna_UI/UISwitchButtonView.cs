@@ -320,7 +320,7 @@ namespace XnaUI
                 {
                     ButtonClicked(SelectingIndex);
                 }
-                else if (UnselectItemAfterMouseCaptureFinished)
+                else if (UnselectItemAfterMouseCaptureFinished && SelectingIndex != -1)
                 {
                     ButtonClicked(SelectingIndex);
                 }
@@ -522,10 +522,10 @@ namespace XnaUI
                 for (int i = content.Length - 1; i > 0; i--)
                 {
                     if (Font.MeasureString(content).X * fontScale > maxTotalTextWidth)
-                        content = content.Substring(0, content.Length - 2);
+                        content = content.Substring(0, Math.Max(0, content.Length - 2));
                     else
                     {
-                        content = content.Substring(0, content.Length - 2) + "...";
+                        content = content.Substring(0, Math.Max(0, content.Length - 2)) + "...";
                         measure = Font.MeasureString(content);
                         if (SwitchMode == SwitchModes.TextAndIcon)
                         {
