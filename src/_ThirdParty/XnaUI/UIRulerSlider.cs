@@ -273,6 +273,7 @@ namespace XnaUI
 
                 if (SliderSelectMode == SliderSelectModes.Near)
                 {
+                    SelectValue(currValue, false);
                     SelectNearValue();
                 }
                 else
