@@ -506,7 +506,7 @@ namespace XnaUI
 			Rectanglef rectfSwitchMaskButtons = new Rectanglef(ItemsRectf.X + ItemsRectf.Width / 2 - sumWidth / 2, ItemsRectf.Y - height - ups,
 				sumWidth, panelHeight);
 			this.SwitchMaskButtons.ReSize(rectfSwitchMaskButtons);
-			Rectf = Rectf.Scale(PlatformSpec.Scale);
+			Rectf = rectf.Scale(PlatformSpec.Scale);
 			ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
 			this.Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);
 		}
