@@ -212,6 +212,17 @@ namespace XnaUI
             RT2dItemsBg.Dispose();
             RT2dItemsBg = null;
             RT2dItemsBg = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ItemsRectf.Width, (int)ItemsRectf.Height);
+
+            Rectf_Location = Rectf.Location;
+            ItemsRectf_Location = ItemsRectf.Location;
+
+            GraphicsDevice.SetRenderTarget(RT2dControl);
+            DrawBg();
+
+            GraphicsDevice.SetRenderTarget(RT2dItemsBg);
+            DrawItemsBg();
+
+            GraphicsDevice.SetRenderTarget(null);
         }
 
         public Rectanglef GetRectf()
