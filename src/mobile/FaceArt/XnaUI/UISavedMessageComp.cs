@@ -224,6 +224,13 @@ public class UISavedMessageComp : DrawableGameComponent
         RT2dItemsBg.Dispose();
         RT2dItemsBg = null;
         RT2dItemsBg = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ItemsRectf.Width, (int)ItemsRectf.Height, RenderTargetUsage.DiscardContents);
+        Rectf_Location = Rectf.Location;
+        ItemsRectf_Location = ItemsRectf.Location;
+        GraphicsDevice.SetRenderTarget(RT2dControl);
+        DrawBg();
+        GraphicsDevice.SetRenderTarget(RT2dItemsBg);
+        DrawItemsBg();
+        GraphicsDevice.SetRenderTarget(null);
     }
 
     public Rectanglef GetRectf()
