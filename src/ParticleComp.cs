@@ -492,7 +492,7 @@ namespace XnaUI
                 ItemsRectf.Y - sliderHeight - sliderMargin, sliderWidth, sliderHeight);
             SliderBrushSize.ReSize(rectBrushSize, false);
 
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);
         }

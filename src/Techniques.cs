@@ -699,7 +699,7 @@ public class SharpenCompModMix : DrawableGameComponent
 
 
 
-        Rectf = Rectf.Scale(PlatformSpec.Scale);
+        Rectf = rectf.Scale(PlatformSpec.Scale);
         ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
         Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);
     }

@@ -509,7 +509,7 @@ namespace XnaUI
 
 
 
-            Rectf = Rectf.Scale(SharedClasses.PlatformSpec.Scale);
+            Rectf = rectf.Scale(SharedClasses.PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(SharedClasses.PlatformSpec.Scale);
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2f, ItemsRectf.Y + ItemsRectf.Height / 2f);
         }

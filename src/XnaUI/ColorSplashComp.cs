@@ -423,7 +423,7 @@ namespace XnaUI
                 panelSize);
             SwitchMaskButtons.ReSize(switchMaskButtonsRectf);
 
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2f, ItemsRectf.Y + ItemsRectf.Height / 2f);
         }

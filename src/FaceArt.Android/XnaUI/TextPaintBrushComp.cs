@@ -463,7 +463,7 @@ public class TextPaintBrushComp : DrawableGameComponent
         var Rectf5 = new Rectanglef(ItemsRectf.X + ItemsRectf.Width - panelHeight, ItemsRectf.Y, panelHeight, panelHeight);
         OkButton.ReSize(Rectf5);
 
-        Rectf = Rectf.Scale(PlatformSpec.Scale);
+        Rectf = rectf.Scale(PlatformSpec.Scale);
         ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
         Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);
     }

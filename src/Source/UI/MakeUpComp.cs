@@ -802,7 +802,7 @@ namespace XnaUI
                 ItemsRectf.Y - SliderHeight - CurrentBottomOffset, SliderWidth, ButtonsHeight);
             SwitchMaskButtons.ReSize(SwitchMaskBtnRect);
 
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
             Center = new Microsoft.Xna.Framework.Vector2(ItemsRectf.X + (ItemsRectf.Width / 2), ItemsRectf.Y + ItemsRectf.Height / 2);
 

@@ -711,7 +711,7 @@ namespace XnaUI
             Rectanglef okRectf = new Rectanglef(ItemsRectf.X + ItemsRectf.Width - panelElementHeight, ItemsRectf.Y, panelElementHeight, panelElementHeight);
             OkButton.ReSize(okRectf);
 
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
 
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2.0f, ItemsRectf.Y + ItemsRectf.Height / 2.0f);

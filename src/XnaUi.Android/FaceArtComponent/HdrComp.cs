@@ -485,7 +485,7 @@ namespace XnaUI
             SliderBrushSize.ReSize(SBrushRect, false);
 
             //Calc relative rectangle to screen resolution
-            Rectf = Rectf.Scale(PlatformSpec.Scale);
+            Rectf = rectf.Scale(PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(PlatformSpec.Scale);
 
             //Calc relative rectangle to screen resolution

@@ -393,7 +393,7 @@ namespace XnaUI
             SharedClasses.Rectanglef sliderBrushSizeRect = new SharedClasses.Rectanglef(ItemsRectf.X + ItemsRectf.Width / 2 - sliderW / 2, ItemsRectf.Y - sliderH - sliderMargin, sliderW, sliderH);
             SliderBrushSize.ReSize(sliderBrushSizeRect, false);
 
-            Rectf = Rectf.Scale(SharedClasses.PlatformSpec.Scale);
+            Rectf = rectf.Scale(SharedClasses.PlatformSpec.Scale);
             ItemsRectf = ItemsRectf.Scale(SharedClasses.PlatformSpec.Scale);
             Center = new Vector2(ItemsRectf.X + ItemsRectf.Width / 2, ItemsRectf.Y + ItemsRectf.Height / 2);
         }
