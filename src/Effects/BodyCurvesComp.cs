@@ -1549,17 +1549,18 @@ namespace XnaUI
                 Rectf.Width - (Padding.Left + Padding.Right),
                 Rectf.Height - (Padding.Top + Padding.Bottom));
 
+                ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
                 RT2dControl.Dispose();
                 RT2dControl = null;
                 RT2dControl = XnaHelper.CreateRenderTarget(
                     GraphicsDevice,
-                    (int)Rectf.Width,
-                    (int)Rectf.Height);
+                    (int)ImageBgRectf.Width,
+                    (int)ImageBgRectf.Height);
 
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
             
-                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), Rectf, true);
+                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf, true);
 
                 IsUpdateLayoutInDraw = true;
             }
