@@ -701,7 +701,16 @@ namespace XnaUI
             RT2dWaitingFrame = null;
             RT2dWaitingFrame = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)RT2dWaitingFrameSize.X, (int)RT2dWaitingFrameSize.Y);
 
+            Rectf_Location = Rectf.Location;
+            ItemsRectf_Location = ItemsRectf.Location;
 
+            GraphicsDevice.SetRenderTarget(RT2dControl);
+            DrawBg();
+            GraphicsDevice.SetRenderTarget(RT2dItemsBg);
+            DrawItemsBg();
+            GraphicsDevice.SetRenderTarget(RT2dWaitingFrame);
+            DrawWaitingFrame();
+            GraphicsDevice.SetRenderTarget(null);
         }
 
 
