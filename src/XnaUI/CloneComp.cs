@@ -125,8 +125,8 @@ namespace XnaUI
             IsUpdateLayoutInDraw = true;
             float value = GetBrushSize(MaxBrushSizeRatio);
             float minSize = GetBrushSize(MinBrushSizeRatio) / value;
-            BrushSizeStartValue = minSize + (1 - minSize) * BrushSizeStartValue;
-            SliderBrushSize.SelectValue(BrushSizeStartValue, true);
+            float startValue = minSize + (1 - minSize) * BrushSizeStartValue;
+            SliderBrushSize.SelectValue(startValue, true);
 
             BtnBeforeAfter.Visible = false;
             BtnBeforeAfter.Enabled = false;

@@ -1076,9 +1076,9 @@ namespace XnaUI
             float BrushAlpha = ImageMaskView.PaintView.GetBrushSize(MaxBrushSizeRatio);
             float FirstTouchBrushSize = 240;
             float FirstTouchBrushSizeRatio = ImageMaskView.PaintView.GetBrushSize(FirstTouchBrushSize) / BrushAlpha;
-            BrushSizeStartValue = FirstTouchBrushSizeRatio + (1f - FirstTouchBrushSizeRatio) * BrushSizeStartValue;
+            float startValue = FirstTouchBrushSizeRatio + (1f - FirstTouchBrushSizeRatio) * BrushSizeStartValue;
 
-            SliderBrushSize.SelectValue(BrushSizeStartValue, true);
+            SliderBrushSize.SelectValue(startValue, true);
             SliderBrushAlpha.SelectValue(BrushAlphaStartValue, true);
             ImageMaskView.ClearResult(Microsoft.Xna.Framework.Color.Black);
             ImageMaskView.IsUpdateLayoutInDraw = true;
