@@ -492,11 +492,12 @@ namespace XnaUI
             {
                 Rectf = rectf.Scale(PlatformSpec.Scale);
                 ItemsRectf = new Rectanglef((Padding.Left + Rectf.X), (Padding.Top + Rectf.Y), Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
+                ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
                 RT2dControl.Dispose(); RT2dControl = null;
-                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height);
+                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height);
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
-                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), Rectf);
+                UpdateImageScale(new Sizef(Text2DSource.Width, Text2DSource.Height), ImageBgRectf);
                 UpdateLayout(false);
             }
             else

@@ -1140,13 +1140,14 @@ namespace XnaUI
                 Rectf = rectf.Scale(PlatformSpec.Scale);
                 ItemsRectf = new Rectanglef(Padding.Left + Rectf.X, Padding.Top + Rectf.Y,
                 Rectf.Width - (Padding.Left + Padding.Right), Rectf.Height - (Padding.Top + Padding.Bottom));
+                ImageBgRectf = new Rectanglef(ItemsRectf.X, ItemsRectf.Y, Rectf.Width, (ComponentsStartY - PlatformSpec.ItemsMargin) * PlatformSpec.Scale - Rectf.Y);
                 RT2dControl.Dispose();
                 RT2dControl = null;
-                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height, RenderTargetUsage.DiscardContents);
+                RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)ImageBgRectf.Width, (int)ImageBgRectf.Height, RenderTargetUsage.DiscardContents);
                 Rectf_Location = Rectf.Location;
                 ItemsRectf_Location = ItemsRectf.Location;
                 float scale = SpriteScale;
-                UpdateImageScale(new Sizef((float)Text2DSource.Width, (float)Text2DSource.Height), Rectf);
+                UpdateImageScale(new Sizef((float)Text2DSource.Width, (float)Text2DSource.Height), ImageBgRectf);
 
                 SelectedText2d.MinSize = Math.Min(FullScreenScaledWidth, FullScreenScaledHeight) / 20f;
                 SelectedText2d.MaxSize = Math.Min(FullScreenScaledWidth, FullScreenScaledHeight) / 1.2f;
