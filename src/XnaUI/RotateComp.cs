@@ -1047,6 +1047,7 @@ namespace XnaUI
                 Text2DSource.Dispose();
                 Text2DSource = null;
                 Text2DSource = RT2dResult;
+                IsDisposeSourceAfterUnload = false;
 
 
                 if (ImageSizeChanged != null)

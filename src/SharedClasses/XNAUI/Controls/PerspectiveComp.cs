@@ -1059,6 +1059,7 @@ namespace XnaUI
             Text2DSource = null;
 
             Text2DSource = target;
+            IsDisposeSourceAfterUnload = false;
             ImageSizeChanged?.Invoke(this, new ImageSizeChangedEventArgs() { Text2dResult = Text2DSource });
             return true;
         }
