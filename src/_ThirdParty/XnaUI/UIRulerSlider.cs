@@ -303,6 +303,10 @@ namespace XnaUI
                 if (IsSelectNearValue)
                 {
                     SelectNearValue();
+                    if (!IsSelectNearValue)
+                    {
+                        return;
+                    }
                 }
             }
 
@@ -565,6 +569,7 @@ namespace XnaUI
 
             if (Transform.X == tTo)
             {
+                Value = CalcCenterSliderValue(false);
                 if (SendTouchCaptureFinished)
                 {
                     TouchCaptureFinished?.Invoke(this, null);
