@@ -580,7 +580,7 @@ namespace XnaUI
                                             vo = new Vector2(rt.Width / 2, rt.Height / 2);
                                             break;
                                         case TextAlignments.Right:
-                                            textStart.X = ItemSizeV.X - rt.Width - iconleftMargin * 1;
+                                            textStart.X = Frames[i].Location.X + ItemSizeV.X - rt.Width - iconleftMargin * 1;
                                             break;
                                         default:
                                             break;

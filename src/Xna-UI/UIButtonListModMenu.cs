@@ -600,7 +600,7 @@ namespace XnaUI
                                     org = new Vector2(0, textSize.Y * 0.5f);//アイコンレクトと文字を中央に配置する用の距離（固定）
                                     if (ii != 0)
                                     {
-                                        pos.X = ItemSizeV.X - textSize.X * TextScale - iconleftMargin * 1;
+                                        pos.X = Frames[i].Location.X + ItemSizeV.X - textSize.X * TextScale - iconleftMargin * 1;
                                     }
                                 }
                                 else
