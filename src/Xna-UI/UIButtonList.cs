@@ -629,10 +629,10 @@ namespace XnaUI
 								for (int k = txt.Length - 1; k > 0; k--)
 								{
 									if (Font.MeasureString(txt).X > maxW)
-										txt = txt.Substring(0, txt.Length - 2);
+										txt = txt.Substring(0, Math.Max(0, txt.Length - 2));
 									else
 									{
-										txt = txt.Substring(0, txt.Length - 2) + "...";
+										txt = txt.Substring(0, Math.Max(0, txt.Length - 2)) + "...";
 										realTextSize = Font.MeasureString(txt);
 										break;
 									}

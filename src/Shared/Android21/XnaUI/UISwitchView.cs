@@ -646,7 +646,7 @@ namespace XnaUI
                 {
                     if (Font.MeasureString(content).X * contentFontYScale > maxItemWidthSpace)
                     {
-                        content = content.Substring(0, content.Length - 2);
+                        content = content.Substring(0, Math.Max(0, content.Length - 2));
                     }
                     else
                     {
