@@ -802,6 +802,7 @@ namespace XnaUI
         private void SetSelectedIndex()
         {
             var lastSelectedIndex = SelectedIndex;
+            bool isItemTapped = false;
 
             var MousePos = new Vector2(TouchLoc.Position.X - Rectf.X, TouchLoc.Position.Y - Rectf.Y);
 
@@ -828,6 +829,7 @@ namespace XnaUI
                 if (LstTextures.Count > newXLocationInt)
                 {
                     SelectedIndex = newXLocationInt;
+                    isItemTapped = true;
                 }
             }
             else if (IsUnselectItemIsPointOutSide)
@@ -837,11 +839,11 @@ namespace XnaUI
 
             ItemSelected?.Invoke(this, new ItemSelectedEventArgs() { Index = SelectedIndex, LastIndex = lastSelectedIndex });
 
-            if (lastSelectedIndex == SelectedIndex)
+            if (isItemTapped && lastSelectedIndex == SelectedIndex)
             {
                 RAnimation.Init(IconRotation, IconRotation + (float)(Math.PI / 2), Elastic.EaseOut, .3f, false, false);
             }
-            else
+            else if (lastSelectedIndex != SelectedIndex)
             {
                 IconRotation = 0;
             }
