@@ -391,7 +391,7 @@ namespace XnaUI
 								ItemsRectf_Location = ItemsRectf.Location;
 								Center = new Vector2( Rectf.X + Rectf.Width / 2, Rectf.Y + Rectf.Height / 2 );
 								ScreenCenter = new Vector2(Rectf.Width / 2f + Rectf.X, Rectf.Height / 2f + Rectf.Y);
-								if ((object)RT2dControl != null && (RT2dControl.Width != (int)Rectf.Width || RT2dControl.Height != (int)Rectf.Height))
+								if (RT2dControl != null && (RT2dControl.Width != (int)Rectf.Width || RT2dControl.Height != (int)Rectf.Height))
 								{
 										RT2dControl.Dispose();
 										RT2dControl = XnaHelper.CreateRenderTarget(GraphicsDevice, (int)Rectf.Width, (int)Rectf.Height);
