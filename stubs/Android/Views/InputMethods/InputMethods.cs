@@ -38,12 +38,9 @@ namespace Android.Views.InputMethods
 		NotAlways = 2,
 	}
 
-	[System.Flags]
 	public enum ShowFlags
 	{
-		None = 0,
 		Implicit = 1,
-		Forced = 2,
 	}
 
 	public enum ImeAction
